@@ -1,0 +1,11 @@
+using log4net;
+namespace InstallerCustomActions.Common.WindowsFeatures.Windows_Firewall
+{
+	/// <summary>
+	/// Applies firewall rules from an argument string, logging through the given logger.
+	/// </summary>
+	interface IWindowsFirewall
+	{
+	    void SetWindowsFirewallRules(ILog _log, string Arguments);
+	}
+}
