@@ -160,7 +160,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
 
         public void AssignPermissions(string[] queuesToAssign)
         {
-            WindowsRole.WindowsRole role = new WindowsRole.WindowsRole();
+            WindowsRole role = new WindowsRole();
 
             foreach (string item in queuesToAssign)
             {

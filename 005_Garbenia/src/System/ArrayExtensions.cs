@@ -102,5 +102,12 @@ namespace System
             }
         }
 
+        /// <summary>
+        /// Two uppercase hex characters for each byte, as SerialNumberUtility writes them.
+        /// </summary>
+        public static string ToHex(this byte[] bytes)
+        {
+            return new string(Garbenia.EAC.UI.Infrastructure.SerialNumberUtility.ToHexString(bytes));
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Garbenia.EAC.Utilities
     public enum OSArchitecture
     {
         x86,
-        x64
+        Win64
     }
 
     /// <summary>

@@ -19,8 +19,8 @@ namespace Garbenia.EAC.Utilities
         ServiceType ServiceType { get; }
         ServiceControllerStatus Status { get; }
 
-        ServiceController[] DependentServices { get; }
-        ServiceController[] ServicesDependedOn { get; }
+        System.ServiceProcess.ServiceController[] DependentServices { get; }
+        System.ServiceProcess.ServiceController[] ServicesDependedOn { get; }
         
         void Start();
 

@@ -14,7 +14,7 @@ namespace Garbenia.EAC.Utilities
     {
         #region Variables
         private readonly ILog _log;
-        private readonly ServiceController _controller;
+        private readonly System.ServiceProcess.ServiceController _controller;
         public bool CanPauseAndContinue { get; private set; }
 
         public bool CanShutdown { get; private set; }
@@ -33,16 +33,16 @@ namespace Garbenia.EAC.Utilities
 
         public ServiceControllerStatus Status { get; private set; }
 
-        public ServiceController[] DependentServices { get; private set; }
+        public System.ServiceProcess.ServiceController[] DependentServices { get; private set; }
 
-        public ServiceController[] ServicesDependedOn { get; private set; }
+        public System.ServiceProcess.ServiceController[] ServicesDependedOn { get; private set; }
         #endregion
 
         /// <summary>
         /// Every property is copied from the controller once here, so later changes to the service
         /// are not seen through these properties, and Refresh does not update them.
         /// </summary>
-        public ServiceControllerWrapper(ILog log, ServiceController controller)
+        public ServiceControllerWrapper(ILog log, System.ServiceProcess.ServiceController controller)
         {
             _log = log;
             _controller = controller;

@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Win32;
+
+namespace Garbenia.EAC.Utilities
+{
+    // SKELETON: to be written (issue 3).
+    public class MachineInfo : IMachineInfo
+    {
+        public string GetMotherboardSerialNumber()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetSystemEnclosureSerialNumber()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetComputerName()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetOSVersion()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetOSName()
+        {
+            throw new NotImplementedException();
+        }
+
+        public ServiceStartType GetServiceStartMode(string serviceName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public NetworkAdapter[] GetNetworkAdapters(bool onlyIPEnabled)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetDisableTaskMgr()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetDisableChangePassword()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetDisableLockWorkstation()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetNoLogoff()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetNoClose()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetHideFastUserSwitching()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool? GetNoRun()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetAutoLogonName()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetAutoLogonPW()
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetAutoLogonType()
+        {
+            throw new NotImplementedException();
+        }
+
+        public OSArchitecture GetProcessorArchitecture()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetLocalMachineRegValue(string key, string value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public object GetLocalMachineRegValue(string key, string value, RegistryView view)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetCurrentUserRegValue(string key, string value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsWindowsDriverInstalled(string driverName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetInstalledDriverPath(string driverName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetFileVersion(string pathToFile)
+        {
+            throw new NotImplementedException();
+        }
+
+        public List<string> GetSystemDriverPCIStrings(string systemDriverName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsRebootRequiredForDriver(string driverName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public CpuManufacturer GetCPUManufactuer()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetCPUName()
+        {
+            throw new NotImplementedException();
+        }
+
+        public double GetPhysicalMemorySize()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetCurrentPowerManagementProfile()
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetSleepTimeoutForPowerManagementProfile(string powerProfileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetComputerName(string value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetComputerName(string value, bool reboot)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetServiceStartMode(string service_name, ServiceStartType start_type)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetAutoLogonType(int autoAdminLogonValue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetAutoLogonUserName(string uid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetAutoLogonPassword(string pw)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetStartupItems(string[] pathToPrograms)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetDisableTaskMgr(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetDisableChangePassword(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetDisableLockWorkstation(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetNoLogoff(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetNoClose(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetHideFastUserSwitching(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetNoRun(bool set)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetCurrentUserRegValue(string subKey, string keyName, string value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetCurrentUserRegValue(string subKey, string keyName, object value, RegistryValueKind kind)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetCurrentUserRegValue(string subKey, string keyName, object value, RegistryValueKind kind, RegistryView view)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetLocalMachineRegValue(string subKey, string keyName, string value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetLocalMachineRegValue(string subKey,  string keyName, object value, RegistryValueKind kind)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetLocalMachineRegValue(string subKey,  string keyName, object value, RegistryValueKind kind, RegistryView view)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetRegValue(string subKey, string keyName, object value, RegistryValueKind kind, RegistryView view, RegistryHive hive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteLocalMachineRegKey(string subKeyName, string valueName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteRegKey(string subKeyName, string valueName, RegistryHive hive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteRegKey(string subKeyName, string valueName, RegistryHive hive, RegistryView view)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteRegSubKey(string parentKeyName, string subKeyName, RegistryHive hive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SetSleepTimeoutForPowerManagementProfile(string powerProfileId, int timeout)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void RebootMachine()
+        {
+            throw new NotImplementedException();
+        }
+
+        public void StartProcess(string command)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void StartProcess(string command, string args)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void StartProcess(string command, string args, bool waitForExit)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
