@@ -1,13 +1,18 @@
 using System;
 using System.IO;
 using Microsoft.Deployment.WindowsInstaller;
+using Xunit;
+
+// The tests share the process environment, the registry and the stand-ins' log: run them one by one.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace InstallerCustomActions.Tests
 {
     /// <summary>
-    /// Runs every test with the settings the README's commands use: MONO_IOMAP=all for the
-    /// backslash paths, Mono's file-backed registry in a temporary folder, and stubs/bin first on
-    /// PATH with the stand-ins' log in a temporary file.
+    /// Gives the tests what the README's start command sets up: stubs/bin first on PATH, and the
+    /// stand-ins' log (STUB_LOG) in a temporary file. MONO_IOMAP and MONO_REGISTRY_PATH come from
+    /// tests.runsettings. Touch this class before running an action so that the processes it
+    /// starts inherit these settings.
     /// </summary>
     public static class TestEnvironment
     {
@@ -17,8 +22,6 @@ namespace InstallerCustomActions.Tests
         static TestEnvironment()
         {
             Directory.CreateDirectory(Root);
-            Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             Environment.SetEnvironmentVariable("STUB_LOG", StubLog);
             var stubBin = Path.Combine(RepositoryRoot, "stubs", "bin");
             Environment.SetEnvironmentVariable("PATH", stubBin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
