@@ -4,9 +4,14 @@ using Microsoft.Win32;
 
 namespace Garbenia.EAC.Utilities
 {
-    // SKELETON: to be written (issue 3).
+    /// <summary>
+    /// Machine information read from the registry and the environment. Only the members the
+    /// installer calls are written; the others throw NotImplementedException.
+    /// </summary>
     public class MachineInfo : IMachineInfo
     {
+        private const string ServicesKey = @"SYSTEM\CurrentControlSet\Services\";
+
         public string GetMotherboardSerialNumber()
         {
             throw new NotImplementedException();
@@ -32,9 +37,29 @@ namespace Garbenia.EAC.Utilities
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Read from the service's Start value: 2 is Automatic, 4 Disabled, anything else Manual;
+        /// a service without a key is NotInstalled.
+        /// </summary>
         public ServiceStartType GetServiceStartMode(string serviceName)
         {
-            throw new NotImplementedException();
+            using (var key = Registry.LocalMachine.OpenSubKey(ServicesKey + serviceName))
+            {
+                if (key == null)
+                {
+                    return ServiceStartType.NotInstalled;
+                }
+
+                switch (Convert.ToInt32(key.GetValue("Start")))
+                {
+                    case 2:
+                        return ServiceStartType.Automatic;
+                    case 4:
+                        return ServiceStartType.Disabled;
+                    default:
+                        return ServiceStartType.Manual;
+                }
+            }
         }
 
         public NetworkAdapter[] GetNetworkAdapters(bool onlyIPEnabled)
@@ -94,17 +119,27 @@ namespace Garbenia.EAC.Utilities
 
         public OSArchitecture GetProcessorArchitecture()
         {
-            throw new NotImplementedException();
+            return Environment.Is64BitOperatingSystem ? OSArchitecture.Win64 : OSArchitecture.x86;
         }
 
+        /// <summary>
+        /// The value as text, or null when the key or the value is missing.
+        /// </summary>
         public string GetLocalMachineRegValue(string key, string value)
         {
-            throw new NotImplementedException();
+            using (var regKey = Registry.LocalMachine.OpenSubKey(key))
+            {
+                return regKey?.GetValue(value)?.ToString();
+            }
         }
 
         public object GetLocalMachineRegValue(string key, string value, RegistryView view)
         {
-            throw new NotImplementedException();
+            using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
+            using (var regKey = baseKey.OpenSubKey(key))
+            {
+                return regKey?.GetValue(value);
+            }
         }
 
         public string GetCurrentUserRegValue(string key, string value)
@@ -254,7 +289,7 @@ namespace Garbenia.EAC.Utilities
 
         public void SetLocalMachineRegValue(string subKey,  string keyName, object value, RegistryValueKind kind)
         {
-            throw new NotImplementedException();
+            SetRegValue(subKey, keyName, value, kind, RegistryView.Default, RegistryHive.LocalMachine);
         }
 
         public void SetLocalMachineRegValue(string subKey,  string keyName, object value, RegistryValueKind kind, RegistryView view)
@@ -262,9 +297,16 @@ namespace Garbenia.EAC.Utilities
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Creates the subkey when it is missing.
+        /// </summary>
         public void SetRegValue(string subKey, string keyName, object value, RegistryValueKind kind, RegistryView view, RegistryHive hive)
         {
-            throw new NotImplementedException();
+            using (var baseKey = RegistryKey.OpenBaseKey(hive, view))
+            using (var regKey = baseKey.CreateSubKey(subKey))
+            {
+                regKey.SetValue(keyName, value, kind);
+            }
         }
 
         public void DeleteLocalMachineRegKey(string subKeyName, string valueName)
@@ -282,9 +324,16 @@ namespace Garbenia.EAC.Utilities
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Deletes the subkey with everything under it; a missing parent or subkey is left as is.
+        /// </summary>
         public void DeleteRegSubKey(string parentKeyName, string subKeyName, RegistryHive hive)
         {
-            throw new NotImplementedException();
+            using (var baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
+            using (var parentKey = baseKey.OpenSubKey(parentKeyName, true))
+            {
+                parentKey?.DeleteSubKeyTree(subKeyName, false);
+            }
         }
 
         public void SetSleepTimeoutForPowerManagementProfile(string powerProfileId, int timeout)
