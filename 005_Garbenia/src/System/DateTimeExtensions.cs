@@ -129,7 +129,7 @@ namespace System {
                         return new DateTime(instance.Year, instance.Month, instance.Day, instance.Hour, instance.Minute, instance.Second, 0, instance.Kind);
                     case DateTimeComponent.Millisecond:
                         return new DateTime(instance.Year, instance.Month, instance.Day, instance.Hour, instance.Minute, instance.Second,
-                            Math.Min(0, instance.Millisecond - instance.Millisecond % 100),
+                            instance.Millisecond,
                             instance.Kind);
 
                     default: return instance;
@@ -193,7 +193,7 @@ namespace System {
                     DateTime unit = Floor(instance, DateTimeComponent.Century);
 
                     // Months elapsed since the century start. Instance.Month is 1-based.
-                    int diff = 12 * (instance.Year - unit.Year) + instance.Month;
+                    int diff = 12 * (instance.Year - unit.Year) + instance.Month - 1;
 
                     return unit.AddMonths(value * (diff / value));
                 }
