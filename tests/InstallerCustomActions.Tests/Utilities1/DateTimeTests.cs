@@ -28,6 +28,7 @@ namespace InstallerCustomActions.Tests.Utilities1
         [InlineData("2047-02-10 13:47:30.555", 1, DateTimeComponent.Millisecond, "2047-02-10 13:47:30.555")]
         [InlineData("2047-02-10 13:47:30.555", 1, DateTimeComponent.Second, "2047-02-10 13:47:30.000")]
         [InlineData("2047-02-10 13:47:30.555", 6, DateTimeComponent.Hour, "2047-02-10 12:00:00.000")]
+        [InlineData("2047-02-10 13:47:30.555", 2, DateTimeComponent.Day, "2047-02-09 00:00:00.000")]
         [InlineData("2047-02-10 13:47:30.555", 1, DateTimeComponent.Month, "2047-02-01 00:00:00.000")]
         [InlineData("2047-02-10 13:47:30.555", 2, DateTimeComponent.Month, "2047-01-01 00:00:00.000")]
         [InlineData("2047-08-10 13:47:30.555", 3, DateTimeComponent.Month, "2047-07-01 00:00:00.000")]
