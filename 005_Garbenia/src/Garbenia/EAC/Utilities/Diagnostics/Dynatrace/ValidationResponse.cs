@@ -62,11 +62,7 @@ namespace Garbenia.EAC.Utilities.Diagnostics.Dynatrace
         [JsonProperty("linesOk")]
         public int LinesOk;
 
-        /// <summary>
-        /// Declared as a string although a Warnings object is defined above, so an object-shaped
-        /// warnings value will not fit this field.
-        /// </summary>
         [JsonProperty("warnings")]
-        public string Warnings;
+        public Warnings Warnings;
     }
 }
