@@ -40,9 +40,7 @@ namespace Garbenia.EAC.Utilities.Application
                     throw new ArgumentException(ParameterCanNotBeNullOrEmptyMessage, "name");
                 }
 
-                // The formatted message goes into the paramName slot of ArgumentNullException, so
-                // ParamName holds this sentence rather than the bare name.
-                throw new ArgumentNullException(
+                throw new ArgumentNullException(name,
                     string.Format(CultureInfo.CurrentCulture, "The '{0}' cannot be null.", name));
             }
 
