@@ -175,7 +175,7 @@ namespace Garbenia.EAC.Utilities.Security
                         if (!matched) // the stored password may be a salted hash
                         {
                             DefaultHashProvider hash = new DefaultHashProvider(GARBENIA_HASH_ALGORITHM);
-                            matched = hash.Verify(p, password);
+                            matched = string.Compare(username, u, StringComparison.Ordinal) == 0 && hash.Verify(p, password);
                         }
                     }
                 }
