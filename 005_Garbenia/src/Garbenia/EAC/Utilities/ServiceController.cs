@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceProcess;
 using log4net;
 
 namespace Garbenia.EAC.Utilities
@@ -12,6 +14,7 @@ namespace Garbenia.EAC.Utilities
     {
         private readonly ILog _log;
         private readonly IMachineInfo _machineInfo;
+        private static readonly TimeSpan ServiceTimeout = TimeSpan.FromMinutes(1);
 
         public ServiceController(ILog log, IMachineInfo machineInfo)
         {
@@ -24,6 +27,38 @@ namespace Garbenia.EAC.Utilities
             var installed = _machineInfo.GetServiceStartMode(serviceName) != ServiceStartType.NotInstalled;
             _log.DebugFormat("service {0} installed: {1}", serviceName, installed);
             return installed;
+        }
+
+        /// <summary>
+        /// Starts the service unless it runs already, and waits until it runs.
+        /// </summary>
+        public void Start(string serviceName)
+        {
+            using (var controller = new System.ServiceProcess.ServiceController(serviceName))
+            {
+                _log.DebugFormat("service {0} status: {1}", serviceName, controller.Status);
+                if (controller.Status != ServiceControllerStatus.Running)
+                {
+                    controller.Start();
+                    controller.WaitForStatus(ServiceControllerStatus.Running, ServiceTimeout);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stops the service unless it is stopped already, and waits until it is.
+        /// </summary>
+        public void Stop(string serviceName)
+        {
+            using (var controller = new System.ServiceProcess.ServiceController(serviceName))
+            {
+                _log.DebugFormat("service {0} status: {1}", serviceName, controller.Status);
+                if (controller.Status != ServiceControllerStatus.Stopped)
+                {
+                    controller.Stop();
+                    controller.WaitForStatus(ServiceControllerStatus.Stopped, ServiceTimeout);
+                }
+            }
         }
     }
 
