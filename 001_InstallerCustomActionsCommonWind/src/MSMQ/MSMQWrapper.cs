@@ -51,7 +51,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "msmq_httpsupport = on"
         };
 
-        private string[] _Win7Msmq = new[]{"<?xml version=\"1.0\" ?> \",",
+        private string[] _Win7Msmq = new[]{"<?xml version=\"1.0\" ?> ",
         "<unattend xmlns=\"urn:schemas-microsoft-com:unattend\" ",
         "	xmlns:wcm=\"http://schemas.microsoft.com/WMIConfig/2002/State\">",
         "	<servicing> ",
@@ -75,7 +75,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "</unattend>"
         }; //Update "Version" and "ProcessorArcitecture" at runtime.
 
-        private string[] _Server2008Msmq = new[]{"<?xml version=\"1.0\" ?> \",",
+        private string[] _Server2008Msmq = new[]{"<?xml version=\"1.0\" ?> ",
         "<unattend xmlns=\"urn:schemas-microsoft-com:unattend\" ",
         "	xmlns:wcm=\"http://schemas.microsoft.com/WMIConfig/2002/State\">",
         "	<servicing> ",
