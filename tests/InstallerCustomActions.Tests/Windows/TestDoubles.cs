@@ -65,10 +65,10 @@ namespace InstallerCustomActions.Tests.Windows
                 Thread.Sleep(100);
                 try
                 {
-                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => _closed.Add(f)).ToList())
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.IsHandleCreated && !_closed.Contains(f)).ToList())
                     {
-                        lock (Captions)
-                            Captions.Add(form.Text);
+                        Captions.Add(form.Text);
+                        _closed.Add(form);
                         form.BeginInvoke((Action)form.Close);
                     }
                 }
