@@ -63,4 +63,24 @@ namespace InstallerCustomActions.Tests
             return File.Exists(StubLog) ? File.ReadAllText(StubLog) : string.Empty;
         }
     }
+
+    public static class Output
+    {
+        /// <summary>What the action writes to standard output (the stand-in Session's log) while it runs.</summary>
+        public static string Of(Action action)
+        {
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+            return output.ToString();
+        }
+    }
 }

@@ -97,28 +97,12 @@ namespace InstallerCustomActions.Tests.Utilities2
             log.Timing(DateTime.UtcNow);
         }
 
-        private static string ConsoleOutput(ConsoleLogger logger, Action<ConsoleLogger> write)
-        {
-            var saved = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                write(logger);
-            }
-            finally
-            {
-                Console.SetOut(saved);
-            }
-            return output.ToString();
-        }
-
         [Fact]
         public void ConsoleLogger_writes_an_exception_to_the_console_with_its_braces_as_text()
         {
             var logger = new ConsoleLogger { IsRunningInConsole = true, LogMessageSourceName = "Doors" };
 
-            var output = ConsoleOutput(logger, l => l.LogMessage(new InvalidOperationException("boom {0}")));
+            var output = Output.Of(() => logger.LogMessage(new InvalidOperationException("boom {0}")));
 
             Assert.Matches(@"^\[\d\d:\d\d:\d\d\.\d{3}\] Doors \(0\): System.InvalidOperationException: boom \{0\}", output);
         }
@@ -132,7 +116,7 @@ namespace InstallerCustomActions.Tests.Utilities2
         {
             var logger = new ConsoleLogger { IsRunningInConsole = true, Verbose = verbose, Quiet = quiet, LogMessageSourceName = "Doors" };
 
-            var output = ConsoleOutput(logger, l => l.LogMessage(severity, 7, "door {0} open", 3));
+            var output = Output.Of(() => logger.LogMessage(severity, 7, "door {0} open", 3));
 
             Assert.Equal(shown, output.Contains("Doors (7): door 3 open"));
         }
@@ -146,7 +130,7 @@ namespace InstallerCustomActions.Tests.Utilities2
             string output;
             try
             {
-                output = ConsoleOutput(logger, l => l.LogMessage(LogMessageSeverity.Verbose, 9, "door {0} open", 3));
+                output = Output.Of(() => logger.LogMessage(LogMessageSeverity.Verbose, 9, "door {0} open", 3));
             }
             finally
             {

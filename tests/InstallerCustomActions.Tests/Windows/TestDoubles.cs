@@ -99,24 +99,4 @@ namespace InstallerCustomActions.Tests.Windows
             return TestEnvironment.ReadStubLog().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
-
-    public static class Output
-    {
-        /// <summary>What the action writes to standard output (the stand-in Session's log) while it runs.</summary>
-        public static string Of(Action action)
-        {
-            var output = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
-            return output.ToString();
-        }
-    }
 }

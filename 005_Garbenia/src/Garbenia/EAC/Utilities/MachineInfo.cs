@@ -127,10 +127,7 @@ namespace Garbenia.EAC.Utilities
         /// </summary>
         public string GetLocalMachineRegValue(string key, string value)
         {
-            using (var regKey = Registry.LocalMachine.OpenSubKey(key))
-            {
-                return regKey?.GetValue(value)?.ToString();
-            }
+            return GetLocalMachineRegValue(key, value, RegistryView.Default)?.ToString();
         }
 
         public object GetLocalMachineRegValue(string key, string value, RegistryView view)
