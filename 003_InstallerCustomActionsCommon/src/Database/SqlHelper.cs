@@ -67,8 +67,8 @@ namespace InstallerCustomActions.Common.Database
         public IList<ISqlInstance> GetSqlInstances()
         {
             var instances = new List<ISqlInstance>();
-            // Any exception ends the search and returns whatever was collected before it, so a
-            // failure looks like a partial or empty result.
+            // An error in one search is logged and the next search runs (Search); an error outside
+            // the searches ends the lookup with whatever was collected before it.
             try
             {
                 // the machine we want to check is the local machine
@@ -80,7 +80,7 @@ namespace InstallerCustomActions.Common.Database
                     if (new Garbenia.EAC.Utilities.ServiceController(_log, _machineInfo).IsServiceInstalled(SqlBrowserService) && IsSqlBrowserRunning())
                     {
                         _log.Info("searching for database instances using SQL Browser service");
-                        instances.AddRange(GetSqlInstancesUsingSqlBrowserService());
+                        instances.AddRange(Search(GetSqlInstancesUsingSqlBrowserService));
                     }
 
                     // Each method is tried only when the previous one found nothing, so results
@@ -92,7 +92,7 @@ namespace InstallerCustomActions.Common.Database
 
                     // if nothing is returned try the service name
                     _log.Info("searching for database instances in the services list");
-                    instances.AddRange(GetSqlInstancesUsingServiceName());
+                    instances.AddRange(Search(GetSqlInstancesUsingServiceName));
 
                     if (instances.Any())
                     {
@@ -101,7 +101,7 @@ namespace InstallerCustomActions.Common.Database
 
                     // if nothing is returned then try and query the machines registry
                     _log.Info("searching for database instances using the Registry");
-                    instances.AddRange(GetSqlInstancesFromRegistry());
+                    instances.AddRange(Search(GetSqlInstancesFromRegistry));
                 }
                 else
                 {
@@ -109,7 +109,7 @@ namespace InstallerCustomActions.Common.Database
                     _log.InfoFormat("searching for SQL Server instances on {0} using SQL Browser service", _machineName);
                     // A remote machine is never checked through the registry, because that lookup
                     // reads the local machine's registry only.
-                    instances.AddRange(GetSqlInstancesUsingSqlBrowserService());
+                    instances.AddRange(Search(GetSqlInstancesUsingSqlBrowserService));
 
                     if (instances.Any())
                     {
@@ -117,7 +117,7 @@ namespace InstallerCustomActions.Common.Database
                     }
                     
                     _log.InfoFormat("searching for SQL Server instances on {0} by ServiceName", _machineName);
-                    instances.AddRange(GetSqlInstancesUsingServiceName());
+                    instances.AddRange(Search(GetSqlInstancesUsingServiceName));
                 }
             }
             catch (Exception ex)
@@ -126,6 +126,22 @@ namespace InstallerCustomActions.Common.Database
             }
 
             return instances;
+        }
+
+        /// <summary>
+        /// Runs one search; an error in it is logged and counts as nothing found.
+        /// </summary>
+        private IEnumerable<ISqlInstance> Search(Func<IEnumerable<ISqlInstance>> search)
+        {
+            try
+            {
+                return search();
+            }
+            catch (Exception ex)
+            {
+                _log.ErrorFormat("unable to get list of SQL instances: {0}", ex);
+                return new List<ISqlInstance>();
+            }
         }
 
         /// <summary>
@@ -218,7 +234,7 @@ namespace InstallerCustomActions.Common.Database
             }
 
             // This assumes InstalledInstances is a multi-string value. A missing or differently
-            // typed value throws, and the caller's catch handles it.
+            // typed value throws, and Search handles it.
             var instances = (string[]) _machineInfo.GetLocalMachineRegValue(SqlKey, @"InstalledInstances", registryView);
             foreach (string instance in instances)
             {

@@ -15,6 +15,7 @@ namespace InstallerCustomActions.Tests.InstallHelper
     /// </summary>
     public class InstalledConfigurationTests : IDisposable
     {
+        private const string SqlKey = @"SOFTWARE\Microsoft\Microsoft SQL Server";
         private readonly string _installDir = TestEnvironment.NewFolder();
         private readonly string _xmlPath;
         private readonly TextWriter _console = Console.Out;
@@ -36,6 +37,20 @@ namespace InstallerCustomActions.Tests.InstallHelper
             Console.SetOut(_console);
             Environment.SetEnvironmentVariable("INTELLIMACCESS_HOME", null);
             Environment.SetEnvironmentVariable("COMPUTERNAME", null);
+            Registry.LocalMachine.DeleteSubKeyTree(SqlKey, false);
+        }
+
+        /// <summary>
+        /// The local machine, with the instances in the registry where SQL Server lists them.
+        /// Mono has no service list, so SqlHelper finds them there.
+        /// </summary>
+        private static void InstallSqlInstances(params string[] instances)
+        {
+            Environment.SetEnvironmentVariable("COMPUTERNAME", Environment.MachineName);
+            using (var key = Registry.LocalMachine.CreateSubKey(SqlKey))
+            {
+                key.SetValue("InstalledInstances", instances, RegistryValueKind.MultiString);
+            }
         }
 
         private static ActionResult Run(string action, Session session)
@@ -106,26 +121,30 @@ namespace InstallerCustomActions.Tests.InstallHelper
             Assert.EndsWith(commands, TestEnvironment.ReadStubLog());
         }
 
-        [Fact]
-        public void CheckForSQLServer_reports_the_configured_server_not_found_where_Mono_lists_no_instances()
+        [Theory]
+        [InlineData(new[] { "PHYSICALSECURITY", "SQLEXPRESS" }, "found")]
+        [InlineData(new[] { "SQLEXPRESS" }, "not found")]
+        public void CheckForSQLServer_reports_whether_the_configured_instance_is_installed(string[] installed, string outcome)
         {
+            InstallSqlInstances(installed);
+
             Assert.Equal(ActionResult.Success, InstallHelperCustomActions.CheckForSQLServer(TestEnvironment.NewSession()));
-            Assert.Contains(@"Message ActionStart: CheckForSQLServer |  | SQL Server .\PHYSICALSECURITY not found.", _output.ToString());
+            Assert.Contains(@"Message ActionStart: CheckForSQLServer |  | SQL Server .\PHYSICALSECURITY " + outcome + ".", _output.ToString());
         }
 
         /// <summary>
         /// SqlHelper asks MachineInfo whether SQL Browser is installed, then lists the services,
-        /// which Mono's ServiceController cannot: the search ends there with no instance.
+        /// which Mono's ServiceController cannot: it logs that and reads the registry.
         /// </summary>
         [Fact]
-        public void GetLocalSQLServerList_is_empty_where_Mono_lacks_the_service_list()
+        public void GetLocalSQLServerList_lists_the_instances_found_after_Mono_lacks_the_service_list()
         {
-            Environment.SetEnvironmentVariable("COMPUTERNAME", Environment.MachineName);
+            InstallSqlInstances("PHYSICALSECURITY", "SQLEXPRESS");
             var session = TestEnvironment.NewSession("LOCAL_SQL_SERVER_LIST=before");
 
             Assert.Equal(ActionResult.Success, InstallHelperCustomActions.GetLocalSQLServerList(session));
-            Assert.Equal(string.Empty, session["LOCAL_SQL_SERVER_LIST"]);
-            Assert.Contains("searching for database instances in the services list", _output.ToString());
+            Assert.Equal(@".\PHYSICALSECURITY#.\PHYSICALSECURITY|.\SQLEXPRESS#.\SQLEXPRESS", session["LOCAL_SQL_SERVER_LIST"]);
+            Assert.Contains("searching for database instances using the Registry", _output.ToString());
         }
 
         [Theory]

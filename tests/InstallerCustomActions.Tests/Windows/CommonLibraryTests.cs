@@ -217,22 +217,25 @@ namespace InstallerCustomActions.Tests.Windows
         }
 
         /// <summary>
-        /// Mono has no ServiceController.GetServices nor SQL Browser enumeration: the lookup ends
-        /// there with an empty list, after asking whether SQL Browser is installed and running.
+        /// SQL Browser is installed but not running, and Mono has no ServiceController.GetServices:
+        /// that error is logged and the lookup goes on to the registry.
         /// </summary>
         [Fact]
-        public void SqlHelper_on_the_local_machine_checks_SQLBrowser_then_stops_at_Monos_GetServices()
+        public void SqlHelper_on_the_local_machine_finds_the_instances_in_the_registry_after_Monos_GetServices_fails()
         {
             var computerName = Environment.GetEnvironmentVariable("COMPUTERNAME");
             Environment.SetEnvironmentVariable("COMPUTERNAME", "ICAHOST");
             var machine = new Recorder<IMachineInfo>();
+            machine.Answers["GetLocalMachineRegValue"] = args => args.Length == 3 ? new[] { "PHYSICALSECURITY", "SQLEXPRESS" } : (object)"15.0.2000.5";
             var processes = new Recorder<IProcessAdapter>();
             try
             {
-                var instances = new SqlHelper(NewWrapper(), machine.Object, processes.Object, "(local)").GetSqlInstances();
+                IList<ISqlInstance> instances = null;
+                var output = Output.Of(() => instances = new SqlHelper(NewWrapper(), machine.Object, processes.Object, "(local)").GetSqlInstances());
 
-                Assert.Empty(instances);
-                Assert.Equal(new[] { "GetServiceStartMode(SQLBrowser)" }, machine.Calls);
+                Assert.Equal(new[] { "PHYSICALSECURITY 15.0.2000.5", "SQLEXPRESS 15.0.2000.5" }, instances.Select(i => i.InstanceName + " " + i.Version));
+                Assert.Contains("unable to get list of SQL instances", output);
+                Assert.Equal("GetServiceStartMode(SQLBrowser)", machine.Calls[0]);
                 Assert.Equal(new[] { "GetProcessesByName(SQLBrowser)" }, processes.Calls);
             }
             finally
