@@ -94,6 +94,12 @@ namespace InstallerCustomActions.Tests.InstallHelper
         }
 
         [Fact]
+        public void StartService_skips_a_blank_service_name()
+        {
+            Assert.Equal(ActionResult.Success, InstallHelperCustomActions.StartService(TestEnvironment.NewSession("IA_START_SERVICES=")));
+        }
+
+        [Fact]
         public void StopService_skips_services_that_are_not_installed()
         {
             var session = TestEnvironment.NewSession("IA_STOP_SERVICES=Service" + Guid.NewGuid().ToString("N"));

@@ -39,13 +39,13 @@ namespace Garbenia.EAC.Utilities
 
         /// <summary>
         /// Read from the service's Start value: 2 is Automatic, 4 Disabled, anything else Manual;
-        /// a service without a key is NotInstalled.
+        /// a service without a key, or a blank name, is NotInstalled.
         /// </summary>
         public ServiceStartType GetServiceStartMode(string serviceName)
         {
             using (var key = Registry.LocalMachine.OpenSubKey(ServicesKey + serviceName))
             {
-                if (key == null)
+                if (key == null || string.IsNullOrEmpty(serviceName))
                 {
                     return ServiceStartType.NotInstalled;
                 }
