@@ -234,9 +234,7 @@ namespace InstallerCustomActions.Common
         public void ErrorFormat(string format, object arg0, object arg1)
         {
             var logMessage = "ERROR -  " + string.Format(format, arg0, arg1);
-            // This overload formats twice: once here, and again in Log with a single anonymous
-            // object as the argument.
-            Log(logMessage, new { arg0, arg1 });
+            Log(logMessage);
         }
 
         public void ErrorFormat(string format, object arg0, object arg1, object arg2)

@@ -182,5 +182,17 @@ namespace InstallerCustomActions.Tests.InstallHelper
             Assert.EndsWith("CrossGradeLicense \n", TestEnvironment.ReadStubLog());
             Assert.Contains("The cross-grade licence was refused (CrossGradeLicense exit code 1).", _output.ToString());
         }
+
+        [Fact]
+        public void GetCrossGradeLicense_logs_the_refusal_of_the_install_folders_program_whose_path_holds_braces()
+        {
+            var installDir = Path.Combine(_installDir, "{licence}");
+            var program = Path.Combine(installDir, "CrossGradeLicense.exe");
+            Directory.CreateDirectory(installDir);
+            File.Copy(Path.Combine(TestEnvironment.RepositoryRoot, "stubs", "bin", "CrossGradeLicense"), program);
+
+            Assert.Equal(ActionResult.Success, InstallHelperCustomActions.GetCrossGradeLicense(TestEnvironment.NewSession("INSTALLDIR=" + installDir)));
+            Assert.Contains("The cross-grade licence was refused (" + program + " exit code 1).", _output.ToString());
+        }
     }
 }
