@@ -33,17 +33,20 @@ namespace InstallerCustomActions.Tests.Utilities1
             try
             {
                 UseProperties("<SQLCommandTimeoutSeconds>90</SQLCommandTimeoutSeconds><trustedServers>file-server</trustedServers>" +
-                              "<CustomerRegistrationServer>protocol=https,hostname=reg.example,port=8443,username=u,password=p</CustomerRegistrationServer>");
+                              "<CustomerRegistrationServer>protocol=https,hostname=reg.example,port=8443,username=u,password=abc=</CustomerRegistrationServer>" +
+                              "<connectionString>Data Source=db;Pwd=p&amp;q</connectionString>");
 
                 Assert.Equal(90, ConfigurationPropertiesConfiguration.SQLCommandTimeoutSeconds);
                 Assert.Equal("env-server", ConfigurationPropertiesConfiguration.TrustedServers);
                 Assert.Equal("on_prem", ConfigurationPropertiesConfiguration.CertificateServerAPIKey);
                 Assert.Equal("https://reg.example:8443", ConfigurationPropertiesConfiguration.RegistrationServerParameters.BaseAddress);
                 Assert.Equal("u", ConfigurationPropertiesConfiguration.RegistrationServerParameters.Username);
+                Assert.Equal("abc=", ConfigurationPropertiesConfiguration.RegistrationServerParameters.Password);
 
                 Assert.Equal("90", IntelliMConfigurationProperties.SQLCommandTimeoutSeconds);
                 Assert.Equal("env-server", IntelliMConfigurationProperties.TrustedServers);
                 Assert.Equal(8443, IntelliMConfigurationProperties.RegistrationServer.Port);
+                Assert.Equal("Data Source=db;Pwd=p&q", IntelliMConfigurationProperties.ConnectionString);
             }
             finally
             {

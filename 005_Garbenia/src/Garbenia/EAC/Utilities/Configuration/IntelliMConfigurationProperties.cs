@@ -237,9 +237,7 @@ namespace Garbenia.EAC.Utilities.Configuration {
                     // The path is relative to the document root, so the XML must be
                     // <configuration><properties><name>. Element names are case-sensitive.
                     var node = xmlDocument.SelectSingleNode(@"configuration/properties/" + propertyName);
-                    // InnerXml returns the markup as stored, so entities such as &amp; are not
-                    // unescaped and child elements come back as text.
-                    propertyStringValue = node == null ? "" : node.InnerXml;
+                    propertyStringValue = node == null ? "" : node.InnerText;
                     _logger.Verbose($"GetCachedProperty({propertyName}) found={!string.IsNullOrEmpty(propertyStringValue)}");
                 }
                 else

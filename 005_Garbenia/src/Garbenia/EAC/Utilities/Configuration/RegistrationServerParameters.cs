@@ -58,9 +58,8 @@ namespace Garbenia.EAC.Utilities.Configuration
 			string val = "";
 			if (!string.IsNullOrEmpty(nameValuePair))
 			{
-				// Splits on every '=', so only the text between the first and second '=' is kept;
-				// a value containing '=' is cut short.
-				var tmp = nameValuePair.Split('=');
+				// Splits on the first '=' only, so a value may contain '='.
+				var tmp = nameValuePair.Split(new[] { '=' }, 2);
 				if (tmp.Count() > 1) val = tmp[1];
 			}
 			return val;
