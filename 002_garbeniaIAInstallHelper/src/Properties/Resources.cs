@@ -12,10 +12,8 @@ namespace garbenia.IA.InstallHelper.Properties
         {
             get
             {
-                using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("garbenia.IA.InstallHelper.Properties.IntelliMAccess.png"))
-                {
-                    return new Bitmap(stream);
-                }
+                // GDI+ reads the stream for the bitmap's whole life, so it stays open.
+                return new Bitmap(typeof(Resources).Assembly.GetManifestResourceStream("garbenia.IA.InstallHelper.Properties.IntelliMAccess.png"));
             }
         }
     }
