@@ -514,8 +514,9 @@ namespace System
             if (targetDurationTicks <= 0)
                 return DateTimeRange.Empty;
 
-            // calculate the anchors new offset from start
-            double ratio = (double)targetDurationTicks / (double)durationTicks;
+            // calculate the anchors new offset from start; a zero-length range has no proportion
+            // to keep, so its start stays where it is.
+            double ratio = durationTicks == 0 ? 1 : (double)targetDurationTicks / (double)durationTicks;
             // The anchor keeps its relative position: its offset from start is scaled by the
             // new/old duration ratio. Example: range 0..100, anchor at 25, target 200 gives ratio
             // 2, so the new start is 25 - 50 = -25 and end 175.
@@ -823,7 +824,7 @@ namespace System
                 DateTimeRange otherRange = (DateTimeRange)other;
                 return Compare(this, otherRange);
             }
-            catch (InvalidCastException)
+            catch (Exception ex) when (ex is InvalidCastException || ex is NullReferenceException)
             {
                 // Any object that is not a DateTimeRange, null included, sorts as 1 rather than
                 // throwing.

@@ -81,7 +81,11 @@ namespace InstallerCustomActions.Tests.Utilities1
             Assert.Equal(At("2047-02-28 00:00:00.000"), month.End);
             Assert.Equal(At("2047-03-28 00:00:00.000"), month.Next.End);
 
+            var point = At("2047-02-10 13:00:00.000");
+            Assert.Equal(new DateTimeRange(point, point.AddHours(1)), new DateTimeRange(point, point).Expand(TimeSpan.FromHours(1), point));
+
             var converter = TypeDescriptor.GetConverter(typeof(DateTimeRange));
+            Assert.True(converter.CanConvertFrom(typeof(string)));
             Assert.Equal(range, converter.ConvertFromInvariantString(converter.ConvertToInvariantString(range)));
         }
 

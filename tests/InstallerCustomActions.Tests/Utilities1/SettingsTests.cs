@@ -113,11 +113,18 @@ namespace InstallerCustomActions.Tests.Utilities1
             Assert.Equal("C", adapter.GetRemoteAppSetting(path, "Added"));
             Assert.Equal("", adapter.GetRemoteAppSetting(path, "Missing"));
             Assert.Equal("http://new", adapter.GetRemoteAppSetting(path, group, section, "Endpoint"));
+            Assert.Equal("", adapter.GetRemoteAppSetting(path, group, section, "Missing"));
+            adapter.SetRemoteAppSetting(path, group, section, "Timeout", "30");
+            Assert.Equal("30", adapter.GetRemoteAppSetting(path, group, section, "Timeout"));
             Assert.True(adapter.DoesRemoteAppSettingExist(path, group, section, "Endpoint"));
             Assert.False(adapter.DoesRemoteAppSettingExist(path, group, section, "Missing"));
             Assert.Contains("Data Source=db", File.ReadAllText(path));
             Assert.Equal("", adapter.GetRemoteAppSetting(path + ".missing", "Mode"));
             Assert.Throws<FileNotFoundException>(() => adapter.SetRemoteAppSetting(path + ".missing", "Mode", "B"));
+
+            adapter.SetAppSetting("SettingsTests.Mode", "D");
+            var own = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+            Assert.Equal("D", own.AppSettings.Settings["SettingsTests.Mode"].Value);
         }
     }
 }

@@ -187,7 +187,7 @@ namespace Garbenia.EAC.Utilities.Application
                         // input does not shrink and the loop does not end.
                         if (overallMatchGroup != null)
                         {
-                            key = overallMatchGroup.Value;
+                            key = KEY_UnnamedArguments;
                             value = valueMatchGroup.Value;
                             value = value.Trim(new[] { '\'', '"' });
                             value = value.TrimEnd();
@@ -259,9 +259,17 @@ namespace Garbenia.EAC.Utilities.Application
                 else
                 {
                     CommandLineArgument argument = MatchCommandLineArguments(remainingArgumentsToProcess, parameter.Key);
-                    // Unknown names are skipped silently here; IsUnknownArgumentError is not
-                    // consulted.
-                    if (argument != null)
+                    // An unknown name is an error when IsUnknownArgumentError is set; otherwise it
+                    // is kept in ExtraArguments.
+                    if (argument == null)
+                    {
+                        if (IsUnknownArgumentError)
+                        {
+                            throw new ArgumentException(string.Format("Argument {0} is not a known argument.", parameter.Key), parameter.Key);
+                        }
+                        ExtraArguments[parameter.Key] = string.Join(" ", parameter.Value);
+                    }
+                    else
                     {
                         var arguments = parameter.Value;
                         // A bare name is only allowed for flags, which are set to true.

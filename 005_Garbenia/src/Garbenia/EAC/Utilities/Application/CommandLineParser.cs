@@ -21,7 +21,7 @@ namespace Garbenia.EAC.Utilities.Application
         /// </summary>
         public static readonly Regex NamedArgumentMatcher =
             new Regex(
-                @"((/(?'value'-)(?'key'[!#-&0-9?-Za-z~]+?))|(/(?'key'[!#-&0-9?-Za-z~]+)(?'value'[+-]))|(/(?'key'[!#-&0-9?-Za-z~]+)(?=/|( /)|$))|(/(?'key'[!#-&0-9?-Za-z~]+?)[ :=](?'value'.*?(?=/|$))))",
+                @"((/(?'value'-)(?'key'[!#-&0-9?-Za-z~]+))|(/(?'key'[!#-&0-9?-Za-z~]+)(?'value'[+-]))|(/(?'key'[!#-&0-9?-Za-z~]+)(?=/|( /)|$))|(/(?'key'[!#-&0-9?-Za-z~]+?)[ :=](?'value'.*?(?=/|$))))",
                 RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.CultureInvariant);
 
 
@@ -29,7 +29,7 @@ namespace Garbenia.EAC.Utilities.Application
         ///     Regular expression matching unnamed arguments.
         /// </summary>
         public static readonly Regex UnnamedArgumentMatcher =
-            new Regex(@"(?'value'('.*')|("""".*"""")|(\S*(?=[/-]|\s|$)))",
+            new Regex(@"(?'value'('.*')|("".*"")|(\S*(?=[/-]|\s|$)))",
                 RegexOptions.Singleline | RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
         /// <summary>

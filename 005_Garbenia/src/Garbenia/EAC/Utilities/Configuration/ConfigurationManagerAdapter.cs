@@ -30,24 +30,34 @@ namespace Garbenia.EAC.Utilities.Configuration
 
 		public string GetRemoteAppSetting(string path, string group, string section, string key)
 		{
-			// Unlike the two-argument overload there is no file check, and a missing key in an
-			// existing section makes Settings.Get return null, which throws.
+			// Unlike the two-argument overload there is no file check; a missing key in an existing
+			// section reads as an empty string.
 			var configFile = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = path }, ConfigurationUserLevel.None);
 
 			ConfigurationSectionGroup configGroup = configFile.SectionGroups.Get(group);
 			if (configGroup != null)
 			{
 				ClientSettingsSection connSection = configGroup.Sections.Get(section) as ClientSettingsSection;
-				if (connSection != null) return connSection.Settings.Get(key).Value.ValueXml.InnerText;
+				if (connSection != null) return connSection.Settings.Get(key)?.Value.ValueXml.InnerText ?? string.Empty;
 			}
 			return string.Empty;
 		}
 
 		public void SetAppSetting(string key, string value)
 		{
-			// Changes only the in-memory AppSettings collection for this process; nothing is
-			// written to the config file.
-			System.Configuration.ConfigurationManager.AppSettings.Set(key, value);
+			// The process's AppSettings collection is read-only: the value is written to this
+			// application's config file, and the section is reloaded so GetAppSetting sees it.
+			var configFile = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+			if (configFile.AppSettings.Settings.AllKeys.Contains(key))
+			{
+				configFile.AppSettings.Settings[key].Value = value;
+			}
+			else
+			{
+				configFile.AppSettings.Settings.Add(key, value);
+			}
+			configFile.Save();
+			System.Configuration.ConfigurationManager.RefreshSection("appSettings");
 		}
 
 		public void SetRemoteAppSetting(string path, string key, string value)
@@ -88,7 +98,14 @@ namespace Garbenia.EAC.Utilities.Configuration
 					// ForceSave is needed because changing ValueXml text is not tracked as a
 					// modification, so Minimal save would otherwise skip the section.
 					connSection.SectionInformation.ForceSave = true;
-					connSection.Settings.Get(key).Value.ValueXml.InnerText = value;
+					// A key the section does not hold yet is added as a string setting.
+					var setting = connSection.Settings.Get(key);
+					if (setting == null)
+					{
+						setting = new SettingElement(key, SettingsSerializeAs.String) { Value = { ValueXml = new System.Xml.XmlDocument().CreateElement("value") } };
+						connSection.Settings.Add(setting);
+					}
+					setting.Value.ValueXml.InnerText = value;
 					// A missing group or section is silently ignored, with nothing saved.
 					configFile.Save(ConfigurationSaveMode.Minimal);
 				}

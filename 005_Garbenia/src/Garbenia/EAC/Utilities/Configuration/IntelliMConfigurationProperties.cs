@@ -127,10 +127,12 @@ namespace Garbenia.EAC.Utilities.Configuration {
             // C:\Program Files (x86)\Demo\Access Center\bin\Garbenia.Svc.exe
             string imageName = string.Empty;
             fileName = string.Empty;
-            RegistryKey imagePath = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\garbenia EAC Data Access");
-            if (imagePath != null)
+            using (RegistryKey imagePath = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\garbenia EAC Data Access"))
             {
-                imageName = (string)imagePath.GetValue(@"ImagePath", "");
+                if (imagePath != null)
+                {
+                    imageName = (string)imagePath.GetValue(@"ImagePath", "");
+                }
             }
             if (!String.IsNullOrEmpty(imageName))
             {

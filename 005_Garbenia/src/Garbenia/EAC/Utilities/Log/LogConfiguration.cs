@@ -37,7 +37,7 @@ namespace Garbenia.EAC.Utilities.Log
 
                 var hierarchy = LogManager.GetRepository() as Hierarchy;
                 // The level name is upper-cased first, so "warn" and "WARN" select the same level.
-                var level = hierarchy.LevelMap[levelName.ToUpper()];
+                var level = hierarchy.LevelMap[levelName.ToUpper()] ?? throw new ArgumentException("Unknown log level " + levelName, nameof(levelName));
 
                 if (!string.IsNullOrEmpty(loggerName))
                 {

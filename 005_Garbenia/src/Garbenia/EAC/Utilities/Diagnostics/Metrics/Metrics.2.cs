@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Garbenia.EAC.Utilities.Diagnostics.Metrics
 {
     /// <summary>
@@ -11,8 +13,10 @@ namespace Garbenia.EAC.Utilities.Diagnostics.Metrics
             Value = connections;
         }
 
-        public override string Name => "Engage_Connections";
-        public override MetricType MetricType => MetricType.Gauge;
+        public override string Name { get; set; } = "Engage_Connections";
+        public override MetricType MetricType { get; set; } = MetricType.Gauge;
+        public override int Value { get; set; }
+        public override Dictionary<string, string> Dimensions { get; } = new Dictionary<string, string>();
     }
 
     /// <summary>
@@ -25,8 +29,10 @@ namespace Garbenia.EAC.Utilities.Diagnostics.Metrics
             Value = connections;
         }
 
-        public override string Name => "eIDC_Connections";
-        public override MetricType MetricType => MetricType.Gauge;
+        public override string Name { get; set; } = "eIDC_Connections";
+        public override MetricType MetricType { get; set; } = MetricType.Gauge;
+        public override int Value { get; set; }
+        public override Dictionary<string, string> Dimensions { get; } = new Dictionary<string, string>();
     }
 
     /// <summary>
@@ -40,8 +46,10 @@ namespace Garbenia.EAC.Utilities.Diagnostics.Metrics
             Value = milliseconds;
         }
 
-        public override string Name => "eIDC_Heartbeat_Duration";
-        public override MetricType MetricType => MetricType.Timer;
+        public override string Name { get; set; } = "eIDC_Heartbeat_Duration";
+        public override MetricType MetricType { get; set; } = MetricType.Timer;
+        public override int Value { get; set; }
+        public override Dictionary<string, string> Dimensions { get; } = new Dictionary<string, string>();
     }
 
 }
