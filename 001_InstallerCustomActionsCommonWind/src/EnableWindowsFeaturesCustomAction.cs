@@ -79,9 +79,10 @@ namespace InstallerCustomActions.Common.WindowsFeatures
                 NET_Framework_Features.EnableNETFeaturesWrapper EnableNETFeatures = new NET_Framework_Features.EnableNETFeaturesWrapper(log, session);
                 EnableNETFeatures.InstallNET35Feature();
 
-                // Any positive result shows the manual instructions, including 3010. The action
-                // still returns Success either way.
-                if (Convert.ToInt32(session["NET__INSTALL_RESULT"]) > 0)
+                // Any positive result but 3010 (installed, restart pending) shows the manual
+                // instructions. The action still returns Success either way.
+                int net35InstallResult = Convert.ToInt32(session["NET__INSTALL_RESULT"]);
+                if (net35InstallResult > 0 && net35InstallResult != MSMQNeedsReboot)
                 {
                     EnableNETFeatures.LaunchInstallNET35FrameworkInstructions();
                 }

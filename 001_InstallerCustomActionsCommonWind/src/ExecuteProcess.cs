@@ -21,13 +21,15 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             {
                 startInfo.WorkingDirectory = workingDirectory;
             }
-            var process = Process.Start(startInfo);
-            if (process != null && waitForExit)
+            using (var process = Process.Start(startInfo))
             {
-                process.WaitForExit();
-                return process.ExitCode;
+                if (process != null && waitForExit)
+                {
+                    process.WaitForExit();
+                    return process.ExitCode;
+                }
+                return -1;
             }
-            return -1;
         }
     }
 }

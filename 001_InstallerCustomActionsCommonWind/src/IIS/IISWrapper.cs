@@ -474,7 +474,7 @@ using log4net;
                 {
                     // Only XP and Server 2003 skip the install when IIS is detected. Every other
                     // version goes on to install even when IIS is already present.
-                    if ((SystemInfo.Version == WindowsVersion.WindowsXP) || (SystemInfo.Version == WindowsVersion.WindowsServer2003))
+                    if ((SystemInfo.Version == WindowsVersion.WindowsXP) || (SystemInfo.Version == WindowsVersion.WindowsServer2003) || (SystemInfo.Version == WindowsVersion.WindowsServer2003R2))
                     {
                         _log.Debug("Internet Information Services already installed.");
                         // This return also leaves before InstallASPNET at the end of the method.
@@ -497,7 +497,7 @@ using log4net;
                 // Create unattend file for Windows XP and Windows 2003...
                 //
 
-                if ((SystemInfo.Version == WindowsVersion.WindowsXP) || (SystemInfo.Version == WindowsVersion.WindowsServer2003))
+                if ((SystemInfo.Version == WindowsVersion.WindowsXP) || (SystemInfo.Version == WindowsVersion.WindowsServer2003) || (SystemInfo.Version == WindowsVersion.WindowsServer2003R2))
                 {
                     try
                     {
@@ -798,10 +798,12 @@ using log4net;
                 {
                     string sInetStpPath = string.Empty;
 
-                    RegistryKey regKcu = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp");
-                    if (regKcu != null)
+                    using (RegistryKey regKcu = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp"))
                     {
-                        sInetStpPath = (string)regKcu.GetValue("PathWWWRoot", "");
+                        if (regKcu != null)
+                        {
+                            sInetStpPath = (string)regKcu.GetValue("PathWWWRoot", "");
+                        }
                     }
 
                     // An existing key without PathWWWRoot yields the "" default, hence false.
@@ -837,20 +839,22 @@ using log4net;
             {
                 string myThisVersion = string.Empty;
 
-                RegistryKey myKlm = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\DataAccess");
-                if (myKlm != null)
+                using (RegistryKey myKlm = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\DataAccess"))
                 {
-                    // "as string" yields null when Version is absent or not a string, and that
-                    // null ends up as an empty version attribute.
-                    return myKlm.GetValue("Version") as string;
-                }
-                else
-                {
-                    // If WINDIR is unset, Path.Combine throws ArgumentNullException. The caller's
-                    // catch logs it and the answer file is not written.
-                    FileVersionInfo myVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "regedit.exe"));
+                    if (myKlm != null)
+                    {
+                        // "as string" yields null when Version is absent or not a string, and that
+                        // null ends up as an empty version attribute.
+                        return myKlm.GetValue("Version") as string;
+                    }
+                    else
+                    {
+                        // If WINDIR is unset, Path.Combine throws ArgumentNullException. The caller's
+                        // catch logs it and the answer file is not written.
+                        FileVersionInfo myVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "regedit.exe"));
 
-                    return string.Format("{0}.{1}.{2}.{3}", myVersionInfo.FileMajorPart, myVersionInfo.FileMinorPart, myVersionInfo.FileBuildPart, myVersionInfo.FilePrivatePart);
+                        return string.Format("{0}.{1}.{2}.{3}", myVersionInfo.FileMajorPart, myVersionInfo.FileMinorPart, myVersionInfo.FileBuildPart, myVersionInfo.FilePrivatePart);
+                    }
                 }
             }
         }

@@ -234,17 +234,18 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 _log.Debug((object)"Installing Microsoft Message Queueing Service...");
                 string Command = string.Empty;
                 string CommandArgs = string.Empty;
-                if (SystemInfo.Version == WindowsVersion.WindowsXP || SystemInfo.Version == WindowsVersion.WindowsServer2003)
+                if (SystemInfo.Version == WindowsVersion.WindowsXP || SystemInfo.Version == WindowsVersion.WindowsServer2003 || SystemInfo.Version == WindowsVersion.WindowsServer2003R2)
                 {
                     try
                     {
-                        TextWriter txtWriter = new StreamWriter(tmpFile);
-                        foreach (string str3 in _XpMsmq)
+                        using (TextWriter txtWriter = new StreamWriter(tmpFile))
                         {
-                            txtWriter.WriteLine(str3);
+                            foreach (string str3 in _XpMsmq)
+                            {
+                                txtWriter.WriteLine(str3);
+                            }
+                            txtWriter.Flush();
                         }
-                        txtWriter.Flush();
-                        txtWriter.Close();
                     }
                     catch (Exception exc)
                     {
@@ -509,10 +510,10 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\FileRenameOperations has {0} entries in it", subKeyNames.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager\PendingFileRenameOperations");
+                key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetSubKeyNames();
+                    string[] subKeyNames = key.GetValue("PendingFileRenameOperations") as string[] ?? new string[0];
                     if (subKeyNames.Length > 0)
                     {
                         return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\PendingFileRenameOperations has {0} entries in it", subKeyNames.Length);
@@ -521,7 +522,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetSubKeyNames();
+                    string[] subKeyNames = key.GetValueNames();
                     if (subKeyNames.Length > 0)
                     {
                         return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", subKeyNames.Length);
@@ -539,7 +540,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetSubKeyNames();
+                    string[] subKeyNames = key.GetValueNames();
                     if (subKeyNames.Length > 0)
                     {
                         return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", subKeyNames.Length);

@@ -31,15 +31,16 @@ namespace InstallerCustomActions.Common.WindowsFeatures.SQL_Server
                 _log.DebugFormat("{0}: Disabling SQL Server 2008 R2 Compatibility Assistant Warning", DateTime.Now.ToShortDateMilliseconds());
                 // Opened for writing. If the key is missing, this returns null and the key is not
                 // created, so nothing is written.
-                var rKey = Registry.CurrentUser.OpenSubKey(appCompatPathStr, true);
-
-                if (rKey != null)
+                using (var rKey = Registry.CurrentUser.OpenSubKey(appCompatPathStr, true))
                 {
-                    rKey.SetValue(DisableWarningGUID, sqlVal, RegistryValueKind.DWord);
-                }
-                else
-                {
-                    _log.DebugFormat("Error opening registry value '{0}'", appCompatPathStr);
+                    if (rKey != null)
+                    {
+                        rKey.SetValue(DisableWarningGUID, sqlVal, RegistryValueKind.DWord);
+                    }
+                    else
+                    {
+                        _log.DebugFormat("Error opening registry value '{0}'", appCompatPathStr);
+                    }
                 }
             }
 

@@ -93,8 +93,11 @@ namespace InstallerCustomActions.Tests.Windows
                 {
                     Assert.Equal(ActionResult.Success, EnableWindowsFeaturesCustomAction.DisableSQL2008R2Warning(TestEnvironment.NewSession()));
 
-                    Assert.Equal(119, key.GetValue(warning));
-                    Assert.Equal(RegistryValueKind.DWord, key.GetValueKind(warning));
+                    using (var written = Registry.CurrentUser.OpenSubKey(appCompat))
+                    {
+                        Assert.Equal(119, written.GetValue(warning));
+                        Assert.Equal(RegistryValueKind.DWord, written.GetValueKind(warning));
+                    }
                 }
                 finally
                 {
@@ -106,26 +109,26 @@ namespace InstallerCustomActions.Tests.Windows
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void CheckForPendingReboot_shows_the_restart_box_only_when_a_reboot_is_pending(bool pending)
+        [InlineData(null, null)]
+        [InlineData(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", "ica-test")]
+        [InlineData(@"System\CurrentControlSet\Control\Session Manager", "PendingFileRenameOperations")]
+        public void CheckForPendingReboot_shows_the_restart_box_only_when_a_reboot_is_pending(string pendingKey, string pendingValue)
         {
-            const string runOnce = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
-            var entry = "ica-test-" + Guid.NewGuid().ToString("N");
-            if (pending)
-                Registry.LocalMachine.CreateSubKey(runOnce + "\\" + entry).Close();
-            try
+            using (var key = pendingKey == null ? null : Registry.LocalMachine.CreateSubKey(pendingKey))
             {
-                using (var boxes = new BoxCloser())
+                key?.SetValue(pendingValue, new[] { @"\??\C:\Temp\a.tmp", "" });
+                try
                 {
-                    Assert.Equal(ActionResult.Success, EnableWindowsFeaturesCustomAction.CheckForPendingReboot(TestEnvironment.NewSession()));
-                    Assert.Equal(pending ? new[] { "WARNING! The operating system needs to be rebooted." } : new string[0], boxes.Captions);
+                    using (var boxes = new BoxCloser())
+                    {
+                        Assert.Equal(ActionResult.Success, EnableWindowsFeaturesCustomAction.CheckForPendingReboot(TestEnvironment.NewSession()));
+                        Assert.Equal(pendingKey != null ? new[] { "WARNING! The operating system needs to be rebooted." } : new string[0], boxes.Captions);
+                    }
                 }
-            }
-            finally
-            {
-                if (pending)
-                    Registry.LocalMachine.DeleteSubKey(runOnce + "\\" + entry);
+                finally
+                {
+                    key?.DeleteValue(pendingValue);
+                }
             }
         }
 
