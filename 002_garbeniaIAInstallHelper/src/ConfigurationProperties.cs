@@ -35,11 +35,10 @@ namespace garbenia.IA.InstallHelper
                 }
                 catch
                 {
-                    // The fallback keeps only the drive root of the Program Files or System
-                    // folder. On 64-bit systems the x86 Program Files folder name is not part of
-                    // the result.
+                    // The fallback is the x86 Program Files folder on 64-bit systems, else Program
+                    // Files on the System folder's drive.
                     if (Environment.Is64BitOperatingSystem)
-                        installLocation = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86)), @"garbenia\Intelli-M Access");
+                        installLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), @"garbenia\Intelli-M Access");
                     else
                         installLocation = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System)), @"Program Files\garbenia\Intelli-M Access");
                 }
@@ -312,10 +311,12 @@ namespace garbenia.IA.InstallHelper
             {
                 string eacPath = string.Empty;
                 configurationPropertiesXmlPath = string.Empty;
-                Microsoft.Win32.RegistryKey eacKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Services\\garbenia EAC Data Access");
-                if (eacKey != null)
+                using (Microsoft.Win32.RegistryKey eacKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Services\\garbenia EAC Data Access"))
                 {
-                    eacPath = (string)eacKey.GetValue("ImagePath", "");
+                    if (eacKey != null)
+                    {
+                        eacPath = (string)eacKey.GetValue("ImagePath", "");
+                    }
                 }
                 if (!string.IsNullOrEmpty(eacPath))
                 {

@@ -101,6 +101,7 @@ namespace garbenia.IA.InstallHelper {
 							break;
 						case 4:
 							_osVersionString = "Windows NT 4.0";
+							result = OSVersionName.OSVersion.WindowsNT40;
 							break;
 						case 5:
 							switch (Environment.OSVersion.Version.Minor)

@@ -65,6 +65,7 @@ namespace garbenia.IA.InstallHelper
 			System.Timers.Timer doneButtonTimer = new System.Timers.Timer(5000);
 			doneButtonTimer.Enabled = true;
 			doneButtonTimer.Elapsed += new System.Timers.ElapsedEventHandler (doneButtonTimer_Elapsed);
+			FormClosed += delegate { doneButtonTimer.Dispose(); };
 		}
 
 		void doneButtonTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
@@ -89,6 +90,7 @@ namespace garbenia.IA.InstallHelper
 			System.Timers.Timer windowsInstallerInitialTimer = new System.Timers.Timer (5000);
 			windowsInstallerInitialTimer.Enabled = true;
 			windowsInstallerInitialTimer.Elapsed += new System.Timers.ElapsedEventHandler (windowsInstallerTimer_Elapsed);
+			FormClosed += delegate { windowsInstallerInitialTimer.Dispose(); };
 		}
 
 		void windowsInstallerTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
@@ -111,6 +113,7 @@ namespace garbenia.IA.InstallHelper
 			System.Timers.Timer powershellInitialTimer = new System.Timers.Timer (5000);
 			powershellInitialTimer.Enabled = true;
 			powershellInitialTimer.Elapsed += new System.Timers.ElapsedEventHandler (powershellTimer_Elapsed);
+			FormClosed += delegate { powershellInitialTimer.Dispose(); };
 		}
 
 		void powershellTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
@@ -132,6 +135,7 @@ namespace garbenia.IA.InstallHelper
 			System.Timers.Timer initialTimer = new System.Timers.Timer (5000);
 			initialTimer.Enabled = true;
 			initialTimer.Elapsed += new System.Timers.ElapsedEventHandler (iisTimer_Elapsed);
+			FormClosed += delegate { initialTimer.Dispose(); };
 		}
 
 		void iisTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
@@ -154,6 +158,7 @@ namespace garbenia.IA.InstallHelper
 			System.Timers.Timer initialTimer = new System.Timers.Timer (5000);
 			initialTimer.Enabled = true;
 			initialTimer.Elapsed += new System.Timers.ElapsedEventHandler (msmqTimer_Elapsed);
+			FormClosed += delegate { initialTimer.Dispose(); };
 		}
 
 		void msmqTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
@@ -198,8 +203,9 @@ namespace garbenia.IA.InstallHelper
 		public bool IsPowershellInstalled () {
 			try {
 				string keyValue = String.Empty;
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey ("Software\\Microsoft\\PowerShell\\1\\PowerShellEngine");
-				if (key != null) keyValue= (string) key.GetValue("PowerShellVersion", "");
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey ("Software\\Microsoft\\PowerShell\\1\\PowerShellEngine")) {
+					if (key != null) keyValue= (string) key.GetValue("PowerShellVersion", "");
+				}
 				return (keyValue.Length > 0);
 			}
 			catch (Exception exc)
@@ -212,8 +218,9 @@ namespace garbenia.IA.InstallHelper
 		public bool IsIISInstalled () {
 			try {
 				string keyValue = String.Empty;
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey ("Software\\Microsoft\\InetStp");
-				if (key != null) keyValue= (string) key.GetValue("PathWWWRoot", "");
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey ("Software\\Microsoft\\InetStp")) {
+					if (key != null) keyValue= (string) key.GetValue("PathWWWRoot", "");
+				}
 				return (keyValue.Length > 0);
 			}
 			catch (Exception exc)

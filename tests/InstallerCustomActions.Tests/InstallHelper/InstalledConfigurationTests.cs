@@ -84,6 +84,15 @@ namespace InstallerCustomActions.Tests.InstallHelper
         }
 
         [Fact]
+        public void Without_an_installed_configuration_the_install_directory_is_under_Program_Files()
+        {
+            Environment.SetEnvironmentVariable("INTELLIMACCESS_HOME", null);
+
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), @"garbenia\Intelli-M Access"),
+                garbenia.IA.InstallHelper.ConfigurationProperties.InstallationDirectory);
+        }
+
+        [Fact]
         public void BackupConfigurationPropertiesXML_copies_the_file_aside()
         {
             var session = TestEnvironment.NewSession("INSTALLDIR=" + _installDir);
