@@ -34,8 +34,8 @@ namespace InstallerCustomActions.Common
                 
                 if (configSection != null)
                 {
-                    // get the setting value!
-                    returnValue = configSection.Settings.Get(settingName).Value.ValueXml.InnerText;
+                    // get the setting value! A setting the section does not hold reads as empty.
+                    returnValue = configSection.Settings.Get(settingName)?.Value.ValueXml.InnerText ?? string.Empty;
                     session.Log(string.Format("{0} = {1}", settingName, returnValue));
                     return returnValue;
                 }
@@ -74,8 +74,15 @@ namespace InstallerCustomActions.Common
                     // not see as modified, because the edit is made on the raw XML.
                     configSection.SectionInformation.ForceSave = true;
                     
-                    // set the setting value!
-                    configSection.Settings.Get(settingName).Value.ValueXml.InnerText = value;
+                    // set the setting value! A setting the section does not hold yet is added as a
+                    // string setting.
+                    var setting = configSection.Settings.Get(settingName);
+                    if (setting == null)
+                    {
+                        setting = new SettingElement(settingName, SettingsSerializeAs.String) { Value = { ValueXml = new System.Xml.XmlDocument().CreateElement("value") } };
+                        configSection.Settings.Add(setting);
+                    }
+                    setting.Value.ValueXml.InnerText = value;
                     
                     // Minimal writes only changed properties, so the rest of the file keeps its
                     // existing content.

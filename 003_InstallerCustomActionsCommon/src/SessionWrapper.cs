@@ -60,9 +60,12 @@ namespace InstallerCustomActions.Common
         {
             // A local timestamp is prefixed because the MSI log lines carry none of their own.
             var timeStampedMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + msg;
-            // The message is passed on as a format string with args, so literal braces in an
-            // already formatted message can break it when args are given.
-            _session.Log(timeStampedMessage, args);
+            // Only a message with args is a format string; one without is passed on as it is, so
+            // literal braces in an already formatted message stay.
+            if (args != null && args.Length > 0)
+                _session.Log(timeStampedMessage, args);
+            else
+                _session.Log(timeStampedMessage);
         }
 
         public MessageResult Message(InstallMessage messageType, Record record)

@@ -22,12 +22,14 @@ namespace InstallerCustomActions.Common
                 // The path is relative to HKLM and opened writable, which needs administrator
                 // rights.
                 var baseSubKeyName = @"System\CurrentControlSet\Services\" + serviceName;
-                RegistryKey serviceKeyToChange = Registry.LocalMachine.OpenSubKey(baseSubKeyName, true);
-                // DelayedAutoStart is a DWORD; the byte is widened to 1 when stored.
-                if (serviceKeyToChange != null)
-                    serviceKeyToChange.SetValue("DelayedAutoStart", oneValue, RegistryValueKind.DWord);
-                else
-                    _log.DebugFormat("Error opening registry value '{0}'", baseSubKeyName);
+                using (RegistryKey serviceKeyToChange = Registry.LocalMachine.OpenSubKey(baseSubKeyName, true))
+                {
+                    // DelayedAutoStart is a DWORD; the byte is widened to 1 when stored.
+                    if (serviceKeyToChange != null)
+                        serviceKeyToChange.SetValue("DelayedAutoStart", oneValue, RegistryValueKind.DWord);
+                    else
+                        _log.DebugFormat("Error opening registry value '{0}'", baseSubKeyName);
+                }
 
             }
             catch (Exception ex)

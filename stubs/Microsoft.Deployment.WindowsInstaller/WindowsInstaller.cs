@@ -134,9 +134,14 @@ namespace Microsoft.Deployment.WindowsInstaller
             get { return _features; }
         }
 
-        public void Log(string msg, params object[] args)
+        public void Log(string msg)
         {
-            Console.WriteLine(args != null && args.Length > 0 ? string.Format(msg, args) : msg);
+            Console.WriteLine(msg);
+        }
+
+        public void Log(string format, params object[] args)
+        {
+            Log(string.Format(format, args));
         }
 
         public void DoAction(string action)

@@ -23,19 +23,21 @@ namespace InstallerCustomActions.Common.CleanUpSharedDll
             {
                 // OpenSubKey returns null when the key is missing. The resulting exception is
                 // caught below and only logged.
-                RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath, true);
-                foreach (string CurrentShareDll in CleanupList)
+                using (RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath, true))
                 {
-                    // Entries are deleted one at a time. If an exception occurs partway through,
-                    // the loop stops, and the entries already deleted stay deleted.
-                    if (SharedRegKey.GetValue(CurrentShareDll) != null)
-                        SharedRegKey.DeleteValue(CurrentShareDll);
+                    foreach (string CurrentShareDll in CleanupList)
+                    {
+                        // Entries are deleted one at a time. If an exception occurs partway through,
+                        // the loop stops, and the entries already deleted stay deleted.
+                        if (SharedRegKey.GetValue(CurrentShareDll) != null)
+                            SharedRegKey.DeleteValue(CurrentShareDll);
 
-                    // The registry value name is a full file path, so the same string is used to
-                    // delete the file.
-                    if (File.Exists(CurrentShareDll))
-                        File.Delete(CurrentShareDll);
+                        // The registry value name is a full file path, so the same string is used to
+                        // delete the file.
+                        if (File.Exists(CurrentShareDll))
+                            File.Delete(CurrentShareDll);
 
+                    }
                 }
             }
             catch (Exception ex)
@@ -109,11 +111,13 @@ namespace InstallerCustomActions.Common.CleanUpSharedDll
         }
         public static List<string> GetSharedDLLsList(ISession _session)
         {
-            RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath);
             var SharedDLLsList = new List<string>();
-            foreach (string s in SharedRegKey.GetValueNames())
+            using (RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath))
             {
-                SharedDLLsList.Add(s);
+                foreach (string s in SharedRegKey.GetValueNames())
+                {
+                    SharedDLLsList.Add(s);
+                }
             }
 
             return SharedDLLsList;

@@ -193,7 +193,9 @@ namespace InstallerCustomActions.Common.Database
             {
                 var serviceName = ParseServiceName(service.ServiceName);
                 // The registry path is built from the upper-cased, prefix-stripped service name.
-                string version = GetSqlVersionFromRegistry(serviceName.ToUpper());
+                // The registry read is the local machine's, so a remote instance's version is
+                // left unknown (empty).
+                string version = IsLocalMachine() ? GetSqlVersionFromRegistry(serviceName.ToUpper()) : string.Empty;
                 // Instances found by service name have an empty IsClustered value, because
                 // services carry no clustering information.
                 items.Add(new SqlInstance(_machineName, serviceName, string.Empty, version));
@@ -292,7 +294,12 @@ namespace InstallerCustomActions.Common.Database
         private bool IsSqlBrowserRunning()
         {
             Process[] results = _processAdapter.GetProcessesByName(SqlBrowserService);
-            return results != null && results.Any();
+            bool running = results != null && results.Any();
+            foreach (Process process in results ?? new Process[0])
+            {
+                process.Dispose();
+            }
+            return running;
         }
 
         /// <summary>

@@ -31,7 +31,8 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
             string path = Path.Combine(sInstallDir, @"Configuration\ConfigurationProperties.xml");
             try
             {
-                // A failed load is only logged, not rethrown, and the document is left empty.
+                // A failed load is only logged, not rethrown; the empty document then has no
+                // properties to update.
                 xmlDoc.Load(path);
             }
             catch
@@ -40,6 +41,11 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
             }
 
             var node = xmlDoc.SelectSingleNode("configuration/properties");
+            if (node == null)
+            {
+                // Nothing to write into until the new installer puts the file in place.
+                return;
+            }
             var keynode = xmlDoc.SelectSingleNode("configuration/properties/encryptionKey");
             if (keynode == null)
             {

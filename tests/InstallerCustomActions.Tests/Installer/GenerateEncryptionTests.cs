@@ -28,11 +28,12 @@ namespace InstallerCustomActions.Tests.Installer
         }
 
         [Fact]
-        public void GenerateEncryption_without_ConfigurationProperties_fails_the_step()
+        public void GenerateEncryption_without_ConfigurationProperties_writes_nothing()
         {
-            var session = TestEnvironment.NewSession("INSTALLDIR=" + TestEnvironment.NewFolder());
+            var installDir = TestEnvironment.NewFolder();
 
-            Assert.ThrowsAny<Exception>(() => UpdateConfiguration.GenerateEncryption(session));
+            Assert.Equal(ActionResult.Success, UpdateConfiguration.GenerateEncryption(TestEnvironment.NewSession("INSTALLDIR=" + installDir)));
+            Assert.Empty(Directory.GetFileSystemEntries(installDir));
         }
     }
 }

@@ -36,7 +36,9 @@ namespace InstallerCustomActions.Tests.Windows
         public void AppConfig_sets_and_gets_an_applicationSettings_value_and_reads_appSettings()
         {
             const string type = ", System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-            var path = Path.Combine(TestEnvironment.NewFolder(), "Connect.exe.config");
+            // A folder name holding braces is logged as it is.
+            var path = Path.Combine(TestEnvironment.NewFolder(), "Connect {x64}", "Connect.exe.config");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, "<configuration><configSections><sectionGroup name=\"applicationSettings\" type=\"System.Configuration.ApplicationSettingsGroup" + type + "\">"
                 + "<section name=\"App.Settings\" type=\"System.Configuration.ClientSettingsSection" + type + "\" /></sectionGroup></configSections>"
                 + "<appSettings><add key=\"ThemeAssembly\" value=\"Theme.dll\" /></appSettings>"
@@ -47,6 +49,9 @@ namespace InstallerCustomActions.Tests.Windows
 
             Assert.Equal("True", AppConfig.GetAppConfigSetting(session, path, "applicationSettings", "App.Settings", "KioskModeEnabled"));
             Assert.Equal("", AppConfig.GetAppConfigSetting(session, path, "applicationSettings", "Other.Settings", "KioskModeEnabled"));
+            Assert.Equal("", AppConfig.GetAppConfigSetting(session, path, "applicationSettings", "App.Settings", "Theme"));
+            AppConfig.SetAppConfigSetting(session, path, "Theme", "applicationSettings", "App.Settings", "Dark");
+            Assert.Equal("Dark", AppConfig.GetAppConfigSetting(session, path, "applicationSettings", "App.Settings", "Theme"));
             Assert.Equal("Theme.dll", AppConfig.GetAppConfigSetting(session, path, "ThemeAssembly"));
             Assert.Equal("", AppConfig.GetAppConfigSetting(session, path, "Missing"));
         }
