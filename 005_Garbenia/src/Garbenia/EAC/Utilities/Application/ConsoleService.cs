@@ -311,6 +311,7 @@ namespace Garbenia.EAC.Utilities.Application
                     break;
             }
 
+            service?.Dispose();
             return result;
         }
 

@@ -269,7 +269,7 @@ namespace Garbenia.EAC.Utilities.Firmware
 			}
 			catch (Exception ex)
 			{
-				_log.Error(method + @" - Error parsing instruction file. Contents: " + Encoding.UTF32.GetString(Files[instructionsFile]), ex);
+				_log.Error(method + @" - Error parsing instruction file. Contents: " + Encoding.UTF8.GetString(Files[instructionsFile]), ex);
 				throw new InvalidDataException(@"Invalid instructions file, unable to parse", ex);
 			}
 		}
@@ -289,21 +289,21 @@ namespace Garbenia.EAC.Utilities.Firmware
 			{
 				xmlContents = @"<?xml version=""1.0"" standalone=""yes""?>
 <UpgradeFileDataSet xmlns=""http://tempuri.org/UpgradeFileDataSet.xsd"">
-	<CertificateUpdate d2p1:UpdateFile=""" + filename + @""" d2p1:Generation=""EIDC+"" d2p1:Version=""99.99.99"" d2p1:MD5=""0"" xmlns:d2p1=""http://tempuri.org/UpgradeFileDataSet.xsd"" />
+	<CertificateUpdate d2p1:UpdateFile=""" + System.Security.SecurityElement.Escape(filename) + @""" d2p1:Generation=""EIDC+"" d2p1:Version=""99.99.99"" d2p1:MD5=""0"" xmlns:d2p1=""http://tempuri.org/UpgradeFileDataSet.xsd"" />
 </UpgradeFileDataSet>";
 			}
 			else
 			{
 				xmlContents = @"<?xml version=""1.0"" standalone=""yes""?>
 <UpgradeFileDataSet xmlns=""http://tempuri.org/UpgradeFileDataSet.xsd"">
-  <FirmwareUpdate d2p1:UpdateFile=""" + filename + @""" d2p1:Generation=""EIDC+"" d2p1:Version=""99.99.99"" d2p1:MD5=""0"" xmlns:d2p1=""http://tempuri.org/UpgradeFileDataSet.xsd"" />
+  <FirmwareUpdate d2p1:UpdateFile=""" + System.Security.SecurityElement.Escape(filename) + @""" d2p1:Generation=""EIDC+"" d2p1:Version=""99.99.99"" d2p1:MD5=""0"" xmlns:d2p1=""http://tempuri.org/UpgradeFileDataSet.xsd"" />
 </UpgradeFileDataSet>";
 
 			}
 
 			UpgradeFileDataSet instructions = new UpgradeFileDataSet();
 
-			using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(xmlContents)))
+			using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xmlContents)))
 			{
 				instructions = new UpgradeFileDataSet();
 				instructions.ReadXml(stream);

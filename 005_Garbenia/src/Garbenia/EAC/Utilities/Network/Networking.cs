@@ -198,8 +198,9 @@ namespace Garbenia.EAC.Utilities.Network
 			}
 			finally
 			{
-				// Restores the caller's blocking mode whatever the probe did.
-				socket.Blocking = blockingState;
+				// Restores the caller's blocking mode whatever the probe did; a closed socket has
+				// none left to restore.
+				try { socket.Blocking = blockingState; } catch (ObjectDisposedException) { }
 			}
 		}
 	}

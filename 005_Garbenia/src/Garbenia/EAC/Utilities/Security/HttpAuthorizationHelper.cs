@@ -62,7 +62,7 @@ namespace Garbenia.EAC.Utilities.Security
                         string nonce,
                         DateTime time)
         {
-            return GenerateDeprecatedPasswordDigest(password, nonce, time).Replace(' ', '_').Replace('+', '_');
+            return GenerateDeprecatedPasswordDigest(password, nonce, time)?.Replace(' ', '_').Replace('+', '_');
         }
 
         private static string GenerateDeprecatedPasswordDigest(
@@ -121,7 +121,7 @@ namespace Garbenia.EAC.Utilities.Security
             {
                 digest = GenerateDeprecatedPasswordDigest(password, nonce, now);
 
-                if (!digest.Contains(" ") && !digest.Contains("+"))
+                if (digest == null || (!digest.Contains(" ") && !digest.Contains("+")))
                     break;
 
                 now = DateTime.UtcNow;
@@ -239,7 +239,7 @@ namespace Garbenia.EAC.Utilities.Security
                 return false;
             try
             {
-                parts = System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(parts[1])).Split(new char[] { ':' });
+                parts = System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(parts[1])).Split(new char[] { ':' }, 2);
 
                 if (parts == null || parts.Length != 2)
                     return false;
