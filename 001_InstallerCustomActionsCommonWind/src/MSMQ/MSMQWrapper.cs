@@ -513,19 +513,19 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetValue("PendingFileRenameOperations") as string[] ?? new string[0];
-                    if (subKeyNames.Length > 0)
+                    string[] entries = key.GetValue("PendingFileRenameOperations") as string[] ?? new string[0];
+                    if (entries.Length > 0)
                     {
-                        return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\PendingFileRenameOperations has {0} entries in it", subKeyNames.Length);
+                        return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\PendingFileRenameOperations has {0} entries in it", entries.Length);
                     }
                 }
                 key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetValueNames();
-                    if (subKeyNames.Length > 0)
+                    string[] entries = key.GetValueNames();
+                    if (entries.Length > 0)
                     {
-                        return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", subKeyNames.Length);
+                        return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", entries.Length);
                     }
                 }
                 key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnceEx");
@@ -540,10 +540,10 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
                 if (key != null)
                 {
-                    string[] subKeyNames = key.GetValueNames();
-                    if (subKeyNames.Length > 0)
+                    string[] entries = key.GetValueNames();
+                    if (entries.Length > 0)
                     {
-                        return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", subKeyNames.Length);
+                        return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", entries.Length);
                     }
                 }
                 key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update");
