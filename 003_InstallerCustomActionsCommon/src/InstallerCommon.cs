@@ -6,14 +6,13 @@ namespace InstallerCustomActions.Common
     {
         public static void UpdateProgressMessage(ISession session, string custActionName, string prefixText, string message)
         {
-            // A Record with field count 2 still has field 0 as the template slot, so fields 0 to 2
-            // are all valid.
-            Record record = new Record(2);
-            record[0] = custActionName;
-            record[1] = prefixText;
+            // ActionStart reads field 1 as the action name, field 2 as the text the progress dialog
+            // shows and field 3 as the template of later ActionData messages; field 0 is unused.
+            Record record = new Record(3);
+            record[1] = custActionName;
             record[2] = message;
+            record[3] = prefixText;
 
-            // ActionStart with this record updates the progress dialog's action name and text.
             session.Message(InstallMessage.ActionStart, record);
         }
     }

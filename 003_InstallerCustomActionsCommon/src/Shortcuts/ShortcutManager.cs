@@ -87,9 +87,8 @@ namespace InstallerCustomActions.Common.Shortcuts
                     // not enumerate twice.
                     var files = z as System.IO.FileInfo[] ?? z.ToArray();
                     _log.DebugFormat("the directory contains {0} files", files.Count());
-                    // Only files are counted, so a folder holding only subfolders counts as empty
-                    // here.
-                    var folderIsEmpty = !files.Any();
+                    // A folder that still holds subfolders is not empty either.
+                    var folderIsEmpty = !files.Any() && _directoryAdapter.GetDirectories(directoryInfoAdapter.FullName, "*", SearchOption.TopDirectoryOnly).Length == 0;
 
                     if (!folderIsEmpty)
                     {

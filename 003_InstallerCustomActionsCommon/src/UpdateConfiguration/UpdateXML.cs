@@ -44,6 +44,7 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
             if (node == null)
             {
                 // Nothing to write into until the new installer puts the file in place.
+                rij.Dispose();
                 return;
             }
             var keynode = xmlDoc.SelectSingleNode("configuration/properties/encryptionKey");
@@ -64,6 +65,7 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
                 node.AppendChild(ivnode);
             }
             ivnode.InnerXml = Convert.ToBase64String(rij.IV).Substring(0, 16);
+            rij.Dispose();
 
             try
             {
@@ -71,6 +73,8 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
             }
             catch
             {
+                // A file that cannot be written fails the step; the caller logs it.
+                throw;
             }
         }
     }

@@ -138,7 +138,7 @@ namespace InstallerCustomActions.Tests.InstallHelper
             InstallSqlInstances(installed);
 
             Assert.Equal(ActionResult.Success, InstallHelperCustomActions.CheckForSQLServer(TestEnvironment.NewSession()));
-            Assert.Contains(@"Message ActionStart: CheckForSQLServer |  | SQL Server .\PHYSICALSECURITY " + outcome + ".", _output.ToString());
+            Assert.Contains(@"Message ActionStart:  | CheckForSQLServer | SQL Server .\PHYSICALSECURITY " + outcome + ". | ", _output.ToString());
         }
 
         /// <summary>

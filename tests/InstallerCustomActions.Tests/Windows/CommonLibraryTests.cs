@@ -147,6 +147,7 @@ namespace InstallerCustomActions.Tests.Windows
             files.Answers["Exists"] = args => linkExists;
             var directories = new Recorder<IDirectoryAdapter>();
             directories.Answers["IsSpecialFolder"] = args => special;
+            directories.Answers["GetDirectories"] = args => new string[0];
             var folder = new Recorder<IDirectoryInfoAdapter>();
             folder.Answers["EnumerateFiles"] = args => Enumerable.Repeat(new FileInfo("/menu/App/Other.lnk"), filesLeft);
             var manager = new ShortcutManager(NewWrapper(), new Recorder<IWindowsShortcutService>().Object, directories.Object, files.Object);
