@@ -133,6 +133,8 @@ namespace Garbenia.EAC.Utilities.Firmware
 				};
 				this._instructions = CreateFirmwareInstructions(file.Name, true);
 			}
+			else
+				throw new ArgumentException(@"Unsupported firmware file type " + file.Extension, nameof(fileName));
 
 			// Files and instructions must be in place before this call. Version and generation are
 			// worked out afterwards, and GetGeneration is what sets Device.
@@ -537,7 +539,7 @@ namespace Garbenia.EAC.Utilities.Firmware
 						}
 
 						// The index is worked out once, from the first file, as the segment after
-						// the one equal to the folder name. Every file is assumed to sit at that
+						// the one equal to the folder name's last segment. Every file is assumed to sit at that
 						// same depth. For example, folder "db" and entry "db/Users/a.cfg" give
 						// index 1, which is "Users".
 						int folderIndex = -1;
@@ -551,7 +553,7 @@ namespace Garbenia.EAC.Utilities.Firmware
 								{
 									folderIndex++;
 
-									if (string.Equals(splitfolder, folder, StringComparison.OrdinalIgnoreCase))
+									if (string.Equals(splitfolder, folder.TrimEnd('/').Split('/').Last(), StringComparison.OrdinalIgnoreCase))
 									{
 										folderIndex++;
 										break;

@@ -35,6 +35,7 @@ namespace Garbenia.EAC.Utilities.Security
 
                 // Fill the salt with cryptographically strong byte values
                 rng.GetNonZeroBytes(saltBytes);
+                rng.Dispose();
             }
 
             // Convert plain text into a byte array
@@ -90,6 +91,7 @@ namespace Garbenia.EAC.Utilities.Security
             }
 
             var hashBytes = hash.ComputeHash(plainTextWithSaltBytes);
+            hash.Dispose();
 
             // Create array which will hold hash and original salt bytes
             var hashWithSaltBytes = new byte[hashBytes.Length +
