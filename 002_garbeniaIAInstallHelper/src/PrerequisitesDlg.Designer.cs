@@ -10,6 +10,8 @@ namespace garbenia.IA.InstallHelper
 	{
 		[DllImport("kernel32", SetLastError = true)]
 		static extern IntPtr LoadLibrary(string lpFileName);
+		[DllImport("kernel32", SetLastError = true)]
+		static extern bool FreeLibrary(IntPtr hModule);
 
 		private System.ComponentModel.IContainer components;
 		private Panel panelTop;
@@ -242,6 +244,8 @@ namespace garbenia.IA.InstallHelper
 				return false;
 			}
 			
+			if (hModule != IntPtr.Zero)
+				FreeLibrary(hModule);
 			return hModule != IntPtr.Zero;
 		}
 

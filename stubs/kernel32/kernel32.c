@@ -3,7 +3,7 @@
  * OSVersionName make through P/Invoke. Under Mono, garbenia.IA.InstallHelper.dll.config maps
  * "kernel32" to this library (libkernel32.so, built by 002's csproj). It answers only what the
  * callers read: GetVersionEx's result and wProductType (a workstation), and LoadLibrary's handle,
- * which comes from loading the named file on this machine.
+ * which comes from loading the named file on this machine and which FreeLibrary releases.
  */
 #include <dlfcn.h>
 #include <stdint.h>
@@ -28,4 +28,9 @@ void GetSystemInfo(void *info)
 void *LoadLibrary(const char *fileName)
 {
     return dlopen(fileName, RTLD_NOW);
+}
+
+int FreeLibrary(void *module)
+{
+    return dlclose(module) == 0;
 }
