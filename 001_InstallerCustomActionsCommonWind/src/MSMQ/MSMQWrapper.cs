@@ -205,6 +205,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     ace = new MessageQueueAccessControlEntry(new Trustee(str3), MessageQueueAccessRights.DeleteJournalMessage | MessageQueueAccessRights.DeleteMessage | MessageQueueAccessRights.GetQueuePermissions | MessageQueueAccessRights.GetQueueProperties | MessageQueueAccessRights.PeekMessage | MessageQueueAccessRights.WriteMessage, AccessControlEntryType.Allow);
                     dacl.Add(ace);
                     messageQueue.SetPermissions(dacl);
+                    messageQueue.Dispose();
                     _log.Debug((object)("Assigning permissions to: " + item + "..."));
                 }
                 catch (Exception exc)
@@ -492,7 +493,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 {
                     return "MSMQ Needs Reboot to complete installation";
                 }
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager\PendingFileRename");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager\PendingFileRename"))
                 if (key != null)
                 {
                     string[] subKeyNames = key.GetSubKeyNames();
@@ -501,7 +502,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\PendingFileRename has {0} entries in it", subKeyNames.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager\FileRenameOperations");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager\FileRenameOperations"))
                 if (key != null)
                 {
                     string[] subKeyNames = key.GetSubKeyNames();
@@ -510,7 +511,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\FileRenameOperations has {0} entries in it", subKeyNames.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Session Manager"))
                 if (key != null)
                 {
                     string[] entries = key.GetValue("PendingFileRenameOperations") as string[] ?? new string[0];
@@ -519,7 +520,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Session Manager\PendingFileRenameOperations has {0} entries in it", entries.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce"))
                 if (key != null)
                 {
                     string[] entries = key.GetValueNames();
@@ -528,7 +529,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", entries.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnceEx");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnceEx"))
                 if (key != null)
                 {
                     string[] subKeyNames = key.GetSubKeyNames();
@@ -537,7 +538,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnceEx has {0} entries in it", subKeyNames.Length);
                     }
                 }
-                key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce");
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce"))
                 if (key != null)
                 {
                     string[] entries = key.GetValueNames();
@@ -546,7 +547,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         return string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\RunOnce has {0} entries in it", entries.Length);
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update"))
                 if (key != null)
                 {
                     object requiredValue = key.GetValue("RebootRequired");
@@ -558,7 +559,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         }
                     }
                 }
-                key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Updates\UpdateExeVolatile");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Updates\UpdateExeVolatile"))
                 if (key != null)
                 {
                     object flags = key.GetValue("Flags");
