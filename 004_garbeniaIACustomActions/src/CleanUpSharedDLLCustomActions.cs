@@ -30,20 +30,20 @@ namespace garbenia.IA.CustomActions
         /// Any exception is logged and rethrown, so the failure reaches Windows Installer and is
         /// not turned into a result code.
         /// </summary>
-        public static ActionResult CleanUpSharedDLLsImpl(ILog _log, ISession _session)
+        public static ActionResult CleanUpSharedDLLsImpl(ILog log, ISession session)
         {
             #region TheCode
             try
             {
-				var sharedDLLDirectoriesString = _session["SHARED_DLL_DIRECTORIES"];
+				var sharedDLLDirectoriesString = session["SHARED_DLL_DIRECTORIES"];
 
-				CleanUpSharedDll.CleanUpSharedDLLs(_session, _log, sharedDLLDirectoriesString);
+				CleanUpSharedDll.CleanUpSharedDLLs(session, log, sharedDLLDirectoriesString);
 
                 return ActionResult.Success;
             }
             catch (Exception e)
             {
-                _log.ErrorFormat("Error Cleaning Up the Shared DLLs from Registry. :\n{0}", e);
+                log.ErrorFormat("Error Cleaning Up the Shared DLLs from Registry. :\n{0}", e);
                 throw;
             }
             #endregion
