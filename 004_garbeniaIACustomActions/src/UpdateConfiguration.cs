@@ -9,10 +9,10 @@ namespace garbenia.IA.CustomActions
         [CustomAction]
         public static ActionResult GenerateEncryption(Session session)
         {
-            SessionWrapper s = new SessionWrapper(session);
+            SessionWrapper wrapper = new SessionWrapper(session);
             // The wrapper is passed twice because it serves as both the log and the session
             // source.
-            return GenerateEncryptionImpl(s, s);
+            return GenerateEncryptionImpl(wrapper, wrapper);
         }
 
         public static ActionResult GenerateEncryptionImpl(log4net.ILog log, ISession session)
