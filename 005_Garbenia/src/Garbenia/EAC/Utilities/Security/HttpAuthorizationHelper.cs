@@ -277,9 +277,7 @@ namespace Garbenia.EAC.Utilities.Security
                 return false;
             }
 
-            string _scheme = AuthorizationScheme_Calberex;
-
-            header = header.Remove(0, _scheme.Length + 1);
+            header = header.Remove(0, AuthorizationScheme_Calberex.Length + 1);
 
             // Cleanup commas
             header = header.Replace(", ", ",");
@@ -342,7 +340,7 @@ namespace Garbenia.EAC.Utilities.Security
 
             object currentParser = hInfoParserField.GetValue(hInfo);
 
-            object winner = hInfoConstructorInfo.Invoke(new object[] {
+            object newHInfo = hInfoConstructorInfo.Invoke(new object[] {
                 "WWW-Authenticate", /* header name, must equal "WWW-Authenticate" */
                 false,              /* allow multi-value, do not care */
                 false,              /* use comma as separator, do not care */
@@ -350,7 +348,7 @@ namespace Garbenia.EAC.Utilities.Security
                 currentParser, /* existing parser */
             });
 
-            headerHashTable["WWW-Authenticate"] = winner;
+            headerHashTable["WWW-Authenticate"] = newHInfo;
         }
 
         public static string CurrentHttpAuthHeader

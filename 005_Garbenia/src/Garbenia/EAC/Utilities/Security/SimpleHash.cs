@@ -106,10 +106,7 @@ namespace Garbenia.EAC.Utilities.Security
                 hashWithSaltBytes[hashBytes.Length + p] = saltBytes[p];
 
             // Convert result into a base64-encoded string
-            var hashValue = Convert.ToBase64String(hashWithSaltBytes);
-
-            // Return the result.
-            return hashValue;
+            return Convert.ToBase64String(hashWithSaltBytes);
         }
 
         /// <summary>
