@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ServiceProcess;
 using Microsoft.Win32;
 
 namespace Garbenia.EAC.Utilities
@@ -50,11 +51,11 @@ namespace Garbenia.EAC.Utilities
                     return ServiceStartType.NotInstalled;
                 }
 
-                switch (Convert.ToInt32(key.GetValue("Start")))
+                switch ((ServiceStartMode)Convert.ToInt32(key.GetValue("Start")))
                 {
-                    case 2:
+                    case ServiceStartMode.Automatic:
                         return ServiceStartType.Automatic;
-                    case 4:
+                    case ServiceStartMode.Disabled:
                         return ServiceStartType.Disabled;
                     default:
                         return ServiceStartType.Manual;

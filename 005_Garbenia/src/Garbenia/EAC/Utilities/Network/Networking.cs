@@ -187,7 +187,7 @@ namespace Garbenia.EAC.Utilities.Network
 			catch (SocketException e)
 			{
 				// 10035 == WSAEWOULDBLOCK
-				if (e.NativeErrorCode.Equals(10035))
+				if (e.NativeErrorCode.Equals((int)SocketError.WouldBlock))
 					return true;
 				
 				return false;
