@@ -12,6 +12,6 @@ namespace Garbenia.EAC.Utilities.Network
         ISocket Client { get; set; }
         IStream GetStream();
         void Close();
-        void Connect(string _hostAddress, int _hostPort);
+        void Connect(string hostAddress, int hostPort);
     }
 }
