@@ -128,7 +128,7 @@ namespace Garbenia.EAC.Utilities.Security
         /// includes the original salt appended to it.
         /// </param>
         /// <returns>
-        /// If computed hash mathes the specified hash the function the return
+        /// If the computed hash matches the specified hash, the return
         /// value is true; otherwise, the function returns false.
         /// </returns>
         public static bool VerifyHash

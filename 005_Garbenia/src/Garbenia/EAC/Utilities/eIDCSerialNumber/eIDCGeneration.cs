@@ -1,8 +1,8 @@
 namespace Garbenia.EAC.Utilities.eIDCSerialNumber
 {
     /// <summary>
-    /// Options for parsing different styles of smart cards
-    /// Do not use the ordinals to detect the type of stream/ending
+    /// The generation of an eIDC controller, as a firmware package names it
+    /// Do not use the ordinals to detect the generation
     /// </summary>
     public enum eIDCGeneration
     {
