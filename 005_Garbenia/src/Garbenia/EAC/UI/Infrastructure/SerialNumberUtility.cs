@@ -52,7 +52,7 @@ namespace Garbenia.EAC.UI.Infrastructure
 
             // Only 24 bits fit the three MAC bytes after the OUI, so anything above 0xFFFFFF is
             // rejected.
-            if (serialIntValue < 0x000000 || 0xFFFFFF < serialIntValue)
+            if (serialIntValue < SerialNumber_Minimum || SerialNumber_Maximum < serialIntValue)
             {
                 throw new ArgumentOutOfRangeException("serial");
             }
@@ -75,9 +75,8 @@ namespace Garbenia.EAC.UI.Infrastructure
             char[] hexValue = ToHexString(serialIntToByte);
 
             // Example: serial "1193046" is 0x123456, giving "00-14-E4-12-34-56".
-            string macAddress = String.Format("{0}-{1}{2}-{3}{4}-{5}{6}", OUI, hexValue[0], hexValue[1], hexValue[2],
+            return String.Format("{0}-{1}{2}-{3}{4}-{5}{6}", OUI, hexValue[0], hexValue[1], hexValue[2],
                hexValue[3], hexValue[4], hexValue[5]);
-            return macAddress;
         }
 
         /// <summary>
@@ -99,8 +98,7 @@ namespace Garbenia.EAC.UI.Infrastructure
             // Values from 0x80000000 up parse as negative ints, so the decimal string starts with
             // a minus sign.
             int decValue = int.Parse(hexString, NumberStyles.HexNumber);
-            string decString = decValue.ToString();
-            return decString;
+            return decValue.ToString();
         }
 
     }
