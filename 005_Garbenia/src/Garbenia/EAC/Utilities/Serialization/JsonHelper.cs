@@ -39,9 +39,7 @@ namespace Garbenia.EAC.Utilities.Serialization
 
             // Malformed JSON or a shape that does not match T makes ReadObject throw
             // SerializationException.
-            T t =  (T)serializer.ReadObject(ms);
-
-            return t;
+            return (T)serializer.ReadObject(ms);
         }
 
         public static T Deserialize<T>(byte[] jsonBytes)
@@ -50,9 +48,7 @@ namespace Garbenia.EAC.Utilities.Serialization
             // The bytes must hold JSON that the serializer can read, such as UTF-8 text.
             MemoryStream ms = new MemoryStream(jsonBytes);
 
-            T t = (T)serializer.ReadObject(ms);
-
-            return t;
+            return (T)serializer.ReadObject(ms);
         }
     }
 }
