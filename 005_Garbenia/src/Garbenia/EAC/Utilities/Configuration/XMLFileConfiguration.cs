@@ -126,19 +126,19 @@ namespace Garbenia.EAC.Utilities.Configuration
 		/// </summary>
 		private string FindXMLFilePath()
 		{
-			string pipSeparatedXMLLocations = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), XMLFileNameAndExtension);
-			string configFilePath = pipSeparatedXMLLocations;
+			string candidatePath = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), XMLFileNameAndExtension);
+			string configFilePath = candidatePath;
 
-			if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {pipSeparatedXMLLocations}"); };
-			if (!File.Exists(pipSeparatedXMLLocations))
+			if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {candidatePath}"); };
+			if (!File.Exists(candidatePath))
 			{
 
 
 				foreach (string aPath in AdditionalFilePaths)
 				{
-					pipSeparatedXMLLocations = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, aPath, XMLFileNameAndExtension);
-					if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {pipSeparatedXMLLocations}"); };
-					if (File.Exists(pipSeparatedXMLLocations))
+					candidatePath = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, aPath, XMLFileNameAndExtension);
+					if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {candidatePath}"); };
+					if (File.Exists(candidatePath))
 					{
 						break;
 					}
@@ -146,7 +146,7 @@ namespace Garbenia.EAC.Utilities.Configuration
 
 
 
-				if (!File.Exists(pipSeparatedXMLLocations))
+				if (!File.Exists(candidatePath))
 				{
 					string environment;
 					// Development and Development26 map to the short folder names "dev" and
@@ -163,20 +163,20 @@ namespace Garbenia.EAC.Utilities.Configuration
 					{
 						environment = EnvironmentConfiguration.DeploymentEnvironment.ToString();
 						}
-					pipSeparatedXMLLocations = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, ConfigurationDirectory, environment, XMLFileNameAndExtension);
-					if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {pipSeparatedXMLLocations}"); };
-					if (!File.Exists(pipSeparatedXMLLocations))
+					candidatePath = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, ConfigurationDirectory, environment, XMLFileNameAndExtension);
+					if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {candidatePath}"); };
+					if (!File.Exists(candidatePath))
 					{
-						pipSeparatedXMLLocations = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, ConfigurationDirectory, XMLFileNameAndExtension);
-						if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {pipSeparatedXMLLocations}"); };
-						if (!File.Exists(pipSeparatedXMLLocations))
+						candidatePath = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, ConfigurationDirectory, XMLFileNameAndExtension);
+						if (Logger.IsDebugEnabled) { Logger.Debug($"Looking for configuration file as {candidatePath}"); };
+						if (!File.Exists(candidatePath))
 						{
-							pipSeparatedXMLLocations = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, XMLFileNameAndExtension);
+							candidatePath = Path.Combine(EnvironmentConfiguration.IntelliMAccessHome, XMLFileNameAndExtension);
 						}
 					}
 				}
 			}
-			if (!File.Exists(pipSeparatedXMLLocations))
+			if (!File.Exists(candidatePath))
 			{
 				if (Logger.IsDebugEnabled) { Logger.Debug($"Configuration file not found for {XMLFileNameAndExtension}"); };
 				if (CreateXMLFileIfNotFound)
@@ -184,15 +184,15 @@ namespace Garbenia.EAC.Utilities.Configuration
 
 					// A created file always goes next to the assembly, not into any of the
 					// searched home folders.
-					pipSeparatedXMLLocations = configFilePath;
-					CreateDefaultXMLFile(pipSeparatedXMLLocations);
+					candidatePath = configFilePath;
+					CreateDefaultXMLFile(candidatePath);
 				}
 			}
-			if (!File.Exists(pipSeparatedXMLLocations))
+			if (!File.Exists(candidatePath))
 			{
 				return String.Empty;
 			}
-			return pipSeparatedXMLLocations;
+			return candidatePath;
 		}
 
 		private void CreateDefaultXMLFile(string path)
