@@ -377,15 +377,15 @@ namespace System {
         public static TimeSpan GetUtcOffset(this DateTime dateTime, String timeZoneId)
         {
             TimeZoneInfo timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(timeZoneId);
-            DateTime dateTime1 = dateTime;
+            DateTime zoneDateTime = dateTime;
 
             // Unspecified kinds are treated as UTC here, so only Local values skip the conversion.
             if (dateTime.Kind != DateTimeKind.Local)
             {
-                dateTime1 = TimeZoneInfo.ConvertTimeFromUtc(dateTime, timeZoneInfo);
+                zoneDateTime = TimeZoneInfo.ConvertTimeFromUtc(dateTime, timeZoneInfo);
             }
 
-            return timeZoneInfo.GetUtcOffset(dateTime1);
+            return timeZoneInfo.GetUtcOffset(zoneDateTime);
         }
 
         /// <summary>

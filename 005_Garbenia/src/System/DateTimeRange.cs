@@ -783,18 +783,18 @@ namespace System
         {
             long av = a._mid.Ticks;
             long bv = b._mid.Ticks;
-            int X = 0;
-            long Y = Math.Abs(av - bv);
+            int sign = 0;
+            long distance = Math.Abs(av - bv);
             if (bv > av)
-                X = 1;
+                sign = 1;
             else if (bv < av)
-                X = -1;
+                sign = -1;
             else
-                X = 0;
+                sign = 0;
 
             // The tick difference is clamped to the int range because large gaps would overflow
             // the int result.
-            long result = X * Y;
+            long result = sign * distance;
 
             if (result > Int32.MaxValue)
                 return Int32.MaxValue;
