@@ -251,7 +251,6 @@ namespace Garbenia.EAC.Utilities.Configuration
 		private bool TryGetPropertyNameValueWithEnvironmentOverride(string propertyName, out string value)
 		{
 			// first try to get the value from the environment - that way they can all be
-
 			// in % variables and still pick up the actual value from a properties configuration for example
 			if (AllowEnvironmentVariableOverrides && TryEnvironmentValueOverride(propertyName, out value))
 			{
