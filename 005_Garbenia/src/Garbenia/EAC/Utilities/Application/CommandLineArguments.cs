@@ -111,23 +111,23 @@ namespace Garbenia.EAC.Utilities.Application
             this.AssignDefaultValues();
             // Lazy query, evaluated after values are assigned below, so the second check sees the
             // parsed values.
-            IEnumerable<CommandLineArgument> requiredArguments = this._arguments.Where((CommandLineArgument a) => a.IsRequired);
+            IEnumerable<CommandLineArgument> requiredArguments = this._arguments.Where(a => a.IsRequired);
             // With no input at all, any required argument is an error even if it has a default
             // value.
             if (string.IsNullOrEmpty(this.CommandLine))
             {
-                if (requiredArguments.Any<CommandLineArgument>())
+                if (requiredArguments.Any())
                 {
                     throw new Exception("Required argument(s) not specified");
                 }
             }
             else
             {
-                IDictionary<string, string[]> dictionary = this.ParseCommandLineCore(args);
-                this.AssignCommandLineArgumentValues(dictionary);
+                IDictionary<string, string[]> parsedArguments = this.ParseCommandLineCore(args);
+                this.AssignCommandLineArgumentValues(parsedArguments);
                 // A required argument still null after parsing is an error unless /help was given,
                 // so help can be shown without the other inputs.
-                if (requiredArguments.Any((CommandLineArgument a) => a.GetValue(this) == null) && !this.Help)
+                if (requiredArguments.Any(a => a.GetValue(this) == null) && !this.Help)
                 {
                     throw new Exception("Required argument(s) not specified");
                 }
@@ -143,7 +143,7 @@ namespace Garbenia.EAC.Utilities.Application
         /// </summary>
         protected virtual IDictionary<string, string[]> ParseCommandLineCore(string[] args)
         {
-            var args2 = new Dictionary<string, string[]>();
+            var parsedArguments = new Dictionary<string, string[]>();
             // Arguments are joined with spaces and parsed again as one string, so quoting from the
             // shell is lost and quotes are only trimmed from the ends of each value.
             string remainingInput = string.Join(" ", args);
@@ -206,24 +206,24 @@ namespace Garbenia.EAC.Utilities.Application
                     }
                     if (string.IsNullOrEmpty(value))
                     {
-                        if (!args2.ContainsKey(key))
+                        if (!parsedArguments.ContainsKey(key))
                         {
-                            args2.Add(key, new string[0]);
+                            parsedArguments.Add(key, new string[0]);
                         }
                     }
-                    else if (args2.ContainsKey(key))
+                    else if (parsedArguments.ContainsKey(key))
                     {
                         // Append is an extension on arrays returning a new array, so the
                         // dictionary entry is replaced rather than changed in place.
-                        args2[key] = args2[key].Append(value);
+                        parsedArguments[key] = parsedArguments[key].Append(value);
                     }
                     else
                     {
-                        args2.Add(key, new[] { value });
+                        parsedArguments.Add(key, new[] { value });
                     }
                 }
             }
-            return args2;
+            return parsedArguments;
         }
 
         /// <summary>
@@ -316,15 +316,15 @@ namespace Garbenia.EAC.Utilities.Application
         /// </summary>
         private void AssignDefaultValues()
         {
-            foreach (CommandLineArgument current in this._arguments)
+            foreach (CommandLineArgument argument in this._arguments)
             {
-                if (current.DefaultValue != null)
+                if (argument.DefaultValue != null)
                 {
-                    current.SetValue(this, current.DefaultValue);
+                    argument.SetValue(this, argument.DefaultValue);
                 }
                 else
                 {
-                    current.SetValue(this, null);
+                    argument.SetValue(this, null);
                 }
             }
         }
@@ -380,28 +380,28 @@ namespace Garbenia.EAC.Utilities.Application
             var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
             foreach (var properyInfo in properties)
             {
-                foreach (CommandLineArgumentAttribute name in properyInfo.GetCustomAttributes(typeof(CommandLineArgumentAttribute), true))
+                foreach (CommandLineArgumentAttribute attribute in properyInfo.GetCustomAttributes(typeof(CommandLineArgumentAttribute), true))
                 {
-                    item = new CommandLineArgument(properyInfo, name);
+                    item = new CommandLineArgument(properyInfo, attribute);
                     list.Add(item);
                 }
-                foreach (UnnamedCommandLineArgumentAttribute name in properyInfo.GetCustomAttributes(typeof(UnnamedCommandLineArgumentAttribute), true))
+                foreach (UnnamedCommandLineArgumentAttribute attribute in properyInfo.GetCustomAttributes(typeof(UnnamedCommandLineArgumentAttribute), true))
                 {
-                    item = new CommandLineArgument(properyInfo, name);
+                    item = new CommandLineArgument(properyInfo, attribute);
                     list.Add(item);
                 }
             }
             FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
             foreach (var fieldInfo in fields)
             {
-                foreach (CommandLineArgumentAttribute name in fieldInfo.GetCustomAttributes(typeof(CommandLineArgumentAttribute), true))
+                foreach (CommandLineArgumentAttribute attribute in fieldInfo.GetCustomAttributes(typeof(CommandLineArgumentAttribute), true))
                 {
-                    item = new CommandLineArgument(fieldInfo, name);
+                    item = new CommandLineArgument(fieldInfo, attribute);
                     list.Add(item);
                 }
-                foreach (UnnamedCommandLineArgumentAttribute name in fieldInfo.GetCustomAttributes(typeof(UnnamedCommandLineArgumentAttribute), true))
+                foreach (UnnamedCommandLineArgumentAttribute attribute in fieldInfo.GetCustomAttributes(typeof(UnnamedCommandLineArgumentAttribute), true))
                 {
-                    item = new CommandLineArgument(fieldInfo, name);
+                    item = new CommandLineArgument(fieldInfo, attribute);
                     list.Add(item);
                 }
             }
