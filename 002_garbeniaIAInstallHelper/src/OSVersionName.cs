@@ -57,15 +57,15 @@ namespace garbenia.IA.InstallHelper {
 			{
 				// A platform, major or minor number not listed below also ends as Unknown.
 				OSVersionName.OSVersion result = OSVersionName.OSVersion.Unknown;
-				OSVERSIONINFOEX oSVERSIONINFOEX = default(OSVERSIONINFOEX);
+				OSVERSIONINFOEX osVersionInfo = default(OSVERSIONINFOEX);
 				// GetVersionEx needs the structure size set first; otherwise the call fails and
 				// the result stays Unknown.
-				oSVERSIONINFOEX.dwOSVersionInfoSize = (uint)Marshal.SizeOf(typeof(OSVERSIONINFOEX));
-				SYSTEM_INFO sYSTEM_INFO = default(SYSTEM_INFO);
-				OSVersionName.GetSystemInfo(ref sYSTEM_INFO);
+				osVersionInfo.dwOSVersionInfoSize = (uint)Marshal.SizeOf(typeof(OSVERSIONINFOEX));
+				SYSTEM_INFO systemInfo = default(SYSTEM_INFO);
+				OSVersionName.GetSystemInfo(ref systemInfo);
 				// When the call fails, the result is Unknown and the version string is left
 				// unchanged.
-				if (OSVersionName.GetVersionEx(ref oSVERSIONINFOEX))
+				if (OSVersionName.GetVersionEx(ref osVersionInfo))
 				{
 					// Names come from Environment.OSVersion; only wProductType is taken from the
 					// native structure.
@@ -132,7 +132,7 @@ namespace garbenia.IA.InstallHelper {
 								// wProductType 1 marks a workstation edition, and any other value
 								// counts as a server. The string names both, so only the enum
 								// tells them apart.
-								if (oSVERSIONINFOEX.wProductType == 1)
+								if (osVersionInfo.wProductType == 1)
 								{
 									result = OSVersionName.OSVersion.Windows7;
 								}
@@ -143,7 +143,7 @@ namespace garbenia.IA.InstallHelper {
 								break;
 							case 2:
 								_osVersionString = "Windows 8/Windows 2012 Server";
-								if (oSVERSIONINFOEX.wProductType == 1)
+								if (osVersionInfo.wProductType == 1)
 								{
 									result = OSVersionName.OSVersion.Windows8;
 								}
@@ -154,7 +154,7 @@ namespace garbenia.IA.InstallHelper {
 								break;
 							case 3:
 								_osVersionString = "Windows 8.1/Windows 2012 R2 Server";
-								if (oSVERSIONINFOEX.wProductType == 1)
+								if (osVersionInfo.wProductType == 1)
 								{
 									result = OSVersionName.OSVersion.Windows81;
 								}
