@@ -129,10 +129,10 @@ namespace garbenia.IA.InstallHelper {
 								break;
 							case 1:
 								_osVersionString = "Windows 7/Server 2008";
-								// wProductType 1 marks a workstation edition, and any other value
-								// counts as a server. The string names both, so only the enum
-								// tells them apart.
-								if (osVersionInfo.wProductType == 1)
+								// wProductType VER_NT_WORKSTATION marks a workstation edition, and any
+								// other value counts as a server. The string names both, so only the
+								// enum tells them apart.
+								if (osVersionInfo.wProductType == VER_NT_WORKSTATION)
 								{
 									result = OSVersionName.OSVersion.Windows7;
 								}
@@ -143,7 +143,7 @@ namespace garbenia.IA.InstallHelper {
 								break;
 							case 2:
 								_osVersionString = "Windows 8/Windows 2012 Server";
-								if (osVersionInfo.wProductType == 1)
+								if (osVersionInfo.wProductType == VER_NT_WORKSTATION)
 								{
 									result = OSVersionName.OSVersion.Windows8;
 								}
@@ -154,7 +154,7 @@ namespace garbenia.IA.InstallHelper {
 								break;
 							case 3:
 								_osVersionString = "Windows 8.1/Windows 2012 R2 Server";
-								if (osVersionInfo.wProductType == 1)
+								if (osVersionInfo.wProductType == VER_NT_WORKSTATION)
 								{
 									result = OSVersionName.OSVersion.Windows81;
 								}
