@@ -72,20 +72,20 @@ namespace garbenia.IA.InstallHelper
         {
             get
             {
-                string sQLInstanceName;
+                string instanceName;
                 try
                 {
                     XmlDocument configurationPropertiess = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
                     configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connStrHostname = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // Only the first segment, "Data Source=host\instance", is split on '=' and
                     // '\'. Example: "Data Source=.\PHYSICALSECURITY;..." gives ["Data Source",
                     // ".", "PHYSICALSECURITY"], so index 2 is the instance.
-                    var connStrHostnameList = connStrHostname.Split(';')[0].Split('=', '\\');
-                    if (connStrHostnameList.Length > 2)
+                    var connectionStringParts = connectionString.Split(';')[0].Split('=', '\\');
+                    if (connectionStringParts.Length > 2)
                     {
-                        return connStrHostnameList[2];
+                        return connectionStringParts[2];
                     }
                     // A data source without a backslash means a default instance, so the result is
                     // empty rather than the default name.
@@ -93,10 +93,10 @@ namespace garbenia.IA.InstallHelper
                 }
                 catch
                 {
-                    sQLInstanceName = "PHYSICALSECURITY";
+                    instanceName = "PHYSICALSECURITY";
                 }
 
-                return sQLInstanceName;
+                return instanceName;
             }
         }
 
@@ -104,22 +104,22 @@ namespace garbenia.IA.InstallHelper
         {
             get
             {
-                string sQLHostnameName;
+                string hostname;
                 try
                 {
                     XmlDocument configurationPropertiess = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
                     configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connStrHostname = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // This assumes the data source is the first key. In "Data Source=.\X;..." the
                     // split gives index 1 as ".".
-                    return connStrHostname.Split('=', ';', '\\')[1];
+                    return connectionString.Split('=', ';', '\\')[1];
                 }
                 catch
                 {
-                    sQLHostnameName = ".";
+                    hostname = ".";
                 }
-                return sQLHostnameName;
+                return hostname;
             }
         }
 
@@ -161,20 +161,20 @@ namespace garbenia.IA.InstallHelper
                     XmlDocument configurationPropertiess = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
                     configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connStrHostname = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // Splitting on '=', ';' and '\' puts each key directly before its value, so
                     // the value sits at key index + 1.
-                    var connStrHostnameList = connStrHostname.Split('=', ';', '\\');
+                    var connectionStringParts = connectionString.Split('=', ';', '\\');
 
                     int idxUID = 0;
                     int idxPWD = 0;
-                    for (int i = 0; i < connStrHostnameList.Length; ++i)
+                    for (int i = 0; i < connectionStringParts.Length; ++i)
                     {
                         // The match is a substring test on every token, so a value containing
                         // "uid" or "pwd" can also move the index. The last match wins.
-                        if (connStrHostnameList[i].ToLower().Contains("uid"))
+                        if (connectionStringParts[i].ToLower().Contains("uid"))
                             idxUID = i + 1;
-                        if (connStrHostnameList[i].ToLower().Contains("pwd"))
+                        if (connectionStringParts[i].ToLower().Contains("pwd"))
                             idxPWD = i + 1;
                     }
 
@@ -185,7 +185,7 @@ namespace garbenia.IA.InstallHelper
                         throw new Exception();
                     }
 
-                    return string.Format("Uid={0};Pwd={1}", connStrHostnameList[idxUID], connStrHostnameList[idxPWD]);
+                    return string.Format("Uid={0};Pwd={1}", connectionStringParts[idxUID], connectionStringParts[idxPWD]);
                 }
                 catch
                 {
