@@ -28,10 +28,10 @@ namespace garbenia.IA.InstallHelper
                         return installLocation;
                     }
 
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    installLocation = configurationPropertiess.SelectSingleNode("configuration/properties/installDirectory").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    installLocation = configurationProperties.SelectSingleNode("configuration/properties/installDirectory").InnerXml;
                 }
                 catch
                 {
@@ -54,10 +54,10 @@ namespace garbenia.IA.InstallHelper
                 string connectionString;
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    connectionString = configurationProperties.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                 }
                 catch
                 {
@@ -75,10 +75,10 @@ namespace garbenia.IA.InstallHelper
                 string instanceName;
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    var connectionString = configurationProperties.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // Only the first segment, "Data Source=host\instance", is split on '=' and
                     // '\'. Example: "Data Source=.\PHYSICALSECURITY;..." gives ["Data Source",
                     // ".", "PHYSICALSECURITY"], so index 2 is the instance.
@@ -107,10 +107,10 @@ namespace garbenia.IA.InstallHelper
                 string hostname;
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    var connectionString = configurationProperties.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // This assumes the data source is the first key. In "Data Source=.\X;..." the
                     // split gives index 1 as ".".
                     return connectionString.Split('=', ';', '\\')[1];
@@ -158,10 +158,10 @@ namespace garbenia.IA.InstallHelper
             {
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var connectionString = configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    var connectionString = configurationProperties.SelectSingleNode("configuration/properties/connectionString").InnerXml;
                     // Splitting on '=', ';' and '\' puts each key directly before its value, so
                     // the value sits at key index + 1.
                     var connectionStringParts = connectionString.Split('=', ';', '\\');
@@ -232,10 +232,10 @@ namespace garbenia.IA.InstallHelper
             {
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    return configurationPropertiess.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    return configurationProperties.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
                 }
                 catch
                 {
@@ -250,10 +250,10 @@ namespace garbenia.IA.InstallHelper
             {
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var reportServerUrl = configurationPropertiess.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    var reportServerUrl = configurationProperties.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
                     return reportServerUrl.Split('/')[2];
                 }
                 catch
@@ -269,10 +269,10 @@ namespace garbenia.IA.InstallHelper
             {
                 try
                 {
-                    XmlDocument configurationPropertiess = new XmlDocument();
+                    XmlDocument configurationProperties = new XmlDocument();
                     string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                    configurationPropertiess.Load(configurationPropertiesXmlPath);
-                    var reportServerUrl = configurationPropertiess.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
+                    configurationProperties.Load(configurationPropertiesXmlPath);
+                    var reportServerUrl = configurationProperties.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
                     var reportServerUrlList = reportServerUrl.Split('/');
                     // The last path segment is split on '_'. "ReportServer_X" gives "X". A segment
                     // with no underscore throws and falls back to the default.
@@ -349,10 +349,10 @@ namespace garbenia.IA.InstallHelper
         {
             try
             {
-                XmlDocument configurationPropertiess = new XmlDocument();
+                XmlDocument configurationProperties = new XmlDocument();
                 string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                configurationPropertiess.Load(configurationPropertiesXmlPath);
-                return configurationPropertiess.SelectSingleNode("configuration/properties/connectionString").InnerXml;
+                configurationProperties.Load(configurationPropertiesXmlPath);
+                return configurationProperties.SelectSingleNode("configuration/properties/connectionString").InnerXml;
             }
             catch
             {
@@ -364,10 +364,10 @@ namespace garbenia.IA.InstallHelper
         {
             try
             {
-                XmlDocument configurationPropertiess = new XmlDocument();
+                XmlDocument configurationProperties = new XmlDocument();
                 string configurationPropertiesXmlPath = FindConfigurationPropertiesXmlFile();
-                configurationPropertiess.Load(configurationPropertiesXmlPath);
-                return configurationPropertiess.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
+                configurationProperties.Load(configurationPropertiesXmlPath);
+                return configurationProperties.SelectSingleNode("configuration/properties/reportServerUrl").InnerXml;
             }
             catch
             {
