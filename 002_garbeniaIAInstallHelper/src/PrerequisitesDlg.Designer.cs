@@ -187,11 +187,6 @@ namespace garbenia.IA.InstallHelper
 			try {
 				FileVersionInfo fvi = FileVersionInfo.GetVersionInfo (
 					Path.Combine (Environment.SystemDirectory, "msi.dll"));
-				String version = String.Format("{0}.{1}.{2}.{3}", 
-					fvi.ProductMajorPart,
-					fvi.ProductMinorPart,
-					fvi.ProductBuildPart,
-					fvi.ProductPrivatePart);
 				if ((fvi.ProductMajorPart >= 4 && fvi.ProductMinorPart >= 5) ||
 					(fvi.ProductMajorPart >= 5))
 					return true;
