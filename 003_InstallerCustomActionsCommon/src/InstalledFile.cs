@@ -97,13 +97,12 @@ namespace InstallerCustomActions.Common
             }
 
 
-            // The variable holds the source folder here, because the copy runs the other way.
-            string destDirectoryName = Path.GetDirectoryName(SourceFullPath);
-            if (destDirectoryName != null && !Directory.Exists(destDirectoryName))
+            string sourceDirectoryName = Path.GetDirectoryName(SourceFullPath);
+            if (sourceDirectoryName != null && !Directory.Exists(sourceDirectoryName))
             {
-                Directory.CreateDirectory(destDirectoryName);
+                Directory.CreateDirectory(sourceDirectoryName);
             }
-            if (destDirectoryName != null && File.Exists(DestFullPath))
+            if (sourceDirectoryName != null && File.Exists(DestFullPath))
             {
                 File.Copy(DestFullPath, SourceFullPath, true);
                 _session.Log(String.Format("copying file from: {0} to {1}", DestFullPath, SourceFullPath));
