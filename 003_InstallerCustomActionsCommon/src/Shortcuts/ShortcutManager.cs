@@ -82,10 +82,10 @@ namespace InstallerCustomActions.Common.Shortcuts
                     }
 
 
-                    var z = directoryInfoAdapter.EnumerateFiles();
+                    var enumeratedFiles = directoryInfoAdapter.EnumerateFiles();
                     // The files are materialized once so that the count and the emptiness check do
                     // not enumerate twice.
-                    var files = z as System.IO.FileInfo[] ?? z.ToArray();
+                    var files = enumeratedFiles as System.IO.FileInfo[] ?? enumeratedFiles.ToArray();
                     _log.DebugFormat("the directory contains {0} files", files.Count());
                     // A folder that still holds subfolders is not empty either.
                     var folderIsEmpty = !files.Any() && _directoryAdapter.GetDirectories(directoryInfoAdapter.FullName, "*", SearchOption.TopDirectoryOnly).Length == 0;
