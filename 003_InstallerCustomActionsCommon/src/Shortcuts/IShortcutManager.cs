@@ -18,7 +18,7 @@ namespace InstallerCustomActions.Common.Shortcuts
         /// Deletes a previously created shortcut, and then removes it from the shortcut folder
         /// </summary>
         /// <param name="shortcutProperties">The shortcut's properties</param>
-        /// /// <param name="directoryInfoAdapter">The directory info adapter for checking if the shortcut folder is empty</param>
+        /// <param name="directoryInfoAdapter">The directory info adapter for checking if the shortcut folder is empty</param>
         void DeleteShortcut(IShortcutProperties shortcutProperties, IDirectoryInfoAdapter directoryInfoAdapter);
     }
 }
