@@ -52,7 +52,7 @@ namespace InstallerCustomActions.Common.IO
         /// </summary>
         public string GetPathWithNewestFiles(IEnumerable<string> directories, string fileName)
         {
-            var file = directories.Select(d => new FileInfo(Path.Combine(d, fileName))).ToList().Select(x => x).OrderByDescending(
+            var file = directories.Select(d => new FileInfo(Path.Combine(d, fileName))).OrderByDescending(
                 x => x.LastAccessTime).FirstOrDefault();
             
             if (file == null)
@@ -75,9 +75,7 @@ namespace InstallerCustomActions.Common.IO
         public IEnumerable<DriveInfo> GetFixedDisks()
         {
             // FAT volumes are excluded. FAT32 volumes report "FAT32", so they are kept.
-            var drives = DriveInfo.GetDrives().Where(disk => disk.DriveType == DriveType.Fixed && disk.DriveFormat != "FAT");
-
-            return drives;
+            return DriveInfo.GetDrives().Where(disk => disk.DriveType == DriveType.Fixed && disk.DriveFormat != "FAT");
         }
     }
 }
