@@ -67,15 +67,8 @@ namespace InstallerCustomActions.Common.UpdateConfiguration
             ivnode.InnerXml = Convert.ToBase64String(rij.IV).Substring(0, 16);
             rij.Dispose();
 
-            try
-            {
-                xmlDoc.Save(path);
-            }
-            catch
-            {
-                // A file that cannot be written fails the step; the caller logs it.
-                throw;
-            }
+            // A file that cannot be written fails the step; the caller logs it.
+            xmlDoc.Save(path);
         }
     }
 }
