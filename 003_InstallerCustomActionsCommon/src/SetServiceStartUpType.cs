@@ -11,13 +11,13 @@ namespace InstallerCustomActions.Common
         /// Failures are only logged, never thrown, so the install goes on and the service keeps its
         /// normal automatic start.
         /// </summary>
-        public static void SetDelayedAutoStartForService(ILog _log, string serviceName)
+        public static void SetDelayedAutoStartForService(ILog log, string serviceName)
         {
             try
             {
                 byte oneValue = 1;
 
-                _log.DebugFormat("Changing Start up type for Service: {0}", serviceName);
+                log.DebugFormat("Changing Start up type for Service: {0}", serviceName);
 
                 // The path is relative to HKLM and opened writable, which needs administrator
                 // rights.
@@ -28,14 +28,14 @@ namespace InstallerCustomActions.Common
                     if (serviceKeyToChange != null)
                         serviceKeyToChange.SetValue("DelayedAutoStart", oneValue, RegistryValueKind.DWord);
                     else
-                        _log.DebugFormat("Error opening registry value '{0}'", baseSubKeyName);
+                        log.DebugFormat("Error opening registry value '{0}'", baseSubKeyName);
                 }
 
             }
             catch (Exception ex)
             {
                 // no error thrown, the service will still function just start normally instead of start delay.
-                _log.DebugFormat("Error Setting Start Up type to Delayed Auto Start for {0}: {1}",serviceName, ex.Message);
+                log.DebugFormat("Error Setting Start Up type to Delayed Auto Start for {0}: {1}",serviceName, ex.Message);
             }
         }
     }
