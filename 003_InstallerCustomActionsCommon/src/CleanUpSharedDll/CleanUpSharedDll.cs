@@ -89,7 +89,7 @@ namespace InstallerCustomActions.Common.CleanUpSharedDll
         /// Keeps the value names that start with one of the comma-separated folders that exist. The
         /// match is case-sensitive, and a name can be added once for each folder it matches.
         /// </summary>
-        public static List<string> GetSharedDLLsList(ISession _session, string folders)
+        public static List<string> GetSharedDLLsList(ISession session, string folders)
         {
             RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath);
             // Folders are split on commas without trimming, so spaces after the commas become part
@@ -109,7 +109,7 @@ namespace InstallerCustomActions.Common.CleanUpSharedDll
 
             return SharedDLLsList;
         }
-        public static List<string> GetSharedDLLsList(ISession _session)
+        public static List<string> GetSharedDLLsList(ISession session)
         {
             var SharedDLLsList = new List<string>();
             using (RegistryKey SharedRegKey = Registry.LocalMachine.OpenSubKey(sharedKeyPath))
@@ -122,7 +122,7 @@ namespace InstallerCustomActions.Common.CleanUpSharedDll
 
             return SharedDLLsList;
         }
-        public static List<string> GetAllFilesList(ISession _session, string folders)
+        public static List<string> GetAllFilesList(ISession session, string folders)
         {
             var FileList = new List<string>();
             string[] directories = folders.Split(',');
