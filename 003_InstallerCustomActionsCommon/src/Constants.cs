@@ -76,7 +76,7 @@ namespace InstallerCustomActions.Common
         public static string WindowsSysnative = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Sysnative");
 
         public static string ConnectProgDataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Calberex\\Connect");
-        public static string ConnectProgDataProfilesDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), string.Format(@"Calberex\Connect\Profiles"));
+        public static string ConnectProgDataProfilesDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Calberex\Connect\Profiles");
         /// <summary>
         /// This is a temp folder path used to hold profile copies while an upgrade runs.
         /// </summary>
