@@ -79,7 +79,7 @@ namespace InstallerCustomActions.Common.Security
             // Existing rules are read with NTAccount identities. A rule built with a
             // SecurityIdentifier therefore never matches; GetIdentityReferenceFromSid converts it
             // first.
-            return GetAccessRules(true, true).Cast<FileSystemAccessRule>().Where(r => AreRulesEqual(rule, r)).ToList().Any();
+            return GetAccessRules(true, true).Cast<FileSystemAccessRule>().Where(r => AreRulesEqual(rule, r)).Any();
         }
 
         /// <summary>
