@@ -130,11 +130,11 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 if (!MessageQueue.Exists(queueItem))
                 {
                     MessageQueue.Create(queueItem, true);
-                    _log.DebugFormat("Created " + queueItem + "...", Array.Empty<object>());
+                    _log.DebugFormat("Created " + queueItem + "...");
                 }
                 else
                 {
-                    _log.DebugFormat("The " + queueItem + " already exists.", Array.Empty<object>());
+                    _log.DebugFormat("The " + queueItem + " already exists.");
                 }
             }
         }
@@ -149,11 +149,11 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     {
                         MessageQueue.Delete(item);
                     }
-                    _log.DebugFormat("Deleting " + item + "...", Array.Empty<object>());
+                    _log.DebugFormat("Deleting " + item + "...");
                 }
                 catch (Exception exc)
                 {
-                    _log.DebugFormat("Failed to delete {0}:{1}", (object)item, (object)exc.Message);
+                    _log.DebugFormat("Failed to delete {0}:{1}", item, exc.Message);
                 }
             }
         }
@@ -206,11 +206,11 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     dacl.Add(ace);
                     messageQueue.SetPermissions(dacl);
                     messageQueue.Dispose();
-                    _log.Debug((object)("Assigning permissions to: " + item + "..."));
+                    _log.Debug("Assigning permissions to: " + item + "...");
                 }
                 catch (Exception exc)
                 {
-                    _log.DebugFormat("### Exception {0}", (object)exc.Message);
+                    _log.DebugFormat("### Exception {0}", exc.Message);
                 }
             }
         }
@@ -231,8 +231,8 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
             }
             try
             {
-                _log.Debug((object)"Checking for Microsoft Message Queueing Service...");
-                _log.Debug((object)"Installing Microsoft Message Queueing Service...");
+                _log.Debug("Checking for Microsoft Message Queueing Service...");
+                _log.Debug("Installing Microsoft Message Queueing Service...");
                 string Command = string.Empty;
                 string CommandArgs = string.Empty;
                 if (SystemInfo.Version == WindowsVersion.WindowsXP || SystemInfo.Version == WindowsVersion.WindowsServer2003 || SystemInfo.Version == WindowsVersion.WindowsServer2003R2)
@@ -250,7 +250,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     }
                     catch (Exception exc)
                     {
-                        _log.DebugFormat("An exception has occurred trying to create the MSMQ install unattend file: {0}", (object)exc.Message);
+                        _log.DebugFormat("An exception has occurred trying to create the MSMQ install unattend file: {0}", exc.Message);
                     }
                     try
                     {
@@ -271,7 +271,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         }
                     }
 
-                    CommandArgs = string.Format("/i:%WINDIR%\\inf\\sysoc.inf /u:\"{0}\"", (object)tmpFile);
+                    CommandArgs = string.Format("/i:%WINDIR%\\inf\\sysoc.inf /u:\"{0}\"", tmpFile);
                 }
                 else
                 {
@@ -288,15 +288,15 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     {
                         strArray = _Server2008Msmq;
                     }
-                    if (((((SystemInfo.Version == WindowsVersion.Windows8) || (SystemInfo.Version == WindowsVersion.Windows81) || (SystemInfo.Version == WindowsVersion.WindowsVista)) || (SystemInfo.Version == WindowsVersion.WindowsServer2008)) || (SystemInfo.Version == WindowsVersion.WindowsServer2008R2)) || (SystemInfo.Version == WindowsVersion.Windows7))
+                    if ((SystemInfo.Version == WindowsVersion.Windows8) || (SystemInfo.Version == WindowsVersion.Windows81) || (SystemInfo.Version == WindowsVersion.WindowsVista) || (SystemInfo.Version == WindowsVersion.WindowsServer2008) || (SystemInfo.Version == WindowsVersion.WindowsServer2008R2) || (SystemInfo.Version == WindowsVersion.Windows7))
                     {
                         try
                         {
                             int index = Array.IndexOf(strArray, "\t\t\t\tprocessorArchitecture=");
-                            strArray[index] = string.Format("\t\t\t\tprocessorArchitecture=\"{0}\"", (object)(Is64BitOS ? "amd64" : "x86"));
+                            strArray[index] = string.Format("\t\t\t\tprocessorArchitecture=\"{0}\"", Is64BitOS ? "amd64" : "x86");
 
                             index = Array.IndexOf(strArray, "\t\t\t\tversion=");
-                            strArray[index] = string.Format("\t\t\t\tversion=\"{0}\"", (object)RegeditVersionNumber);
+                            strArray[index] = string.Format("\t\t\t\tversion=\"{0}\"", RegeditVersionNumber);
                             TextWriter writer2 = new StreamWriter(tmpFile);
                             foreach (string str2 in strArray)
                             {
@@ -307,7 +307,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         }
                         catch (Exception exc)
                         {
-                            _log.DebugFormat("An exception has occurred trying to create the MSMQ install unattend file: {0}", (object)exc.Message);
+                            _log.DebugFormat("An exception has occurred trying to create the MSMQ install unattend file: {0}", exc.Message);
                         }
 
                         if (File.Exists(Path.Combine(Environment.SystemDirectory, "dism.exe")))
@@ -331,7 +331,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                                 }
                             }
 
-                            CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /apply-unattend:\"{1}\"", (object)Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"), (object)tmpFile);
+                            CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /apply-unattend:\"{1}\"", Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"), tmpFile);
                         }
                         else
                         {
@@ -355,7 +355,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                                 }
                             }
 
-                            CommandArgs = string.Format("/n:\"{0}\" /l:\"{1}\" /norestart", (object)tmpFile, (object)Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"));
+                            CommandArgs = string.Format("/n:\"{0}\" /l:\"{1}\" /norestart", tmpFile, Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"));
                         }
                     }
                     else
@@ -386,23 +386,23 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                         //Install Features individually
                         foreach (string feature in featureList)
                         {
-                            CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /enable-feature /featurename:{1} /all", (object)Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"), (object)feature);
+                            CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /enable-feature /featurename:{1} /all", Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"), feature);
                             result2012 = proc.Start(Command, CommandArgs, true);
-                            _log.DebugFormat("Install feature {0} Result is {1}", (object)feature, (object)result2012.ToString());
+                            _log.DebugFormat("Install feature {0} Result is {1}", feature, result2012.ToString());
                         }
 
-                        CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /enable-feature /featurename:MSMQ-Server /all", (object)Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"));
+                        CommandArgs = string.Format("/online /norestart /logpath:\"{0}\" /enable-feature /featurename:MSMQ-Server /all", Path.Combine(Path.GetDirectoryName(tmpFile), Path.GetFileNameWithoutExtension(tmpFile) + "Log"));
                                                 
                     }
 
                 }
                 _msmqInstallResult = proc.Start(Command, CommandArgs, true);
                 _session["MSMQ_INSTALL_RESULT"] = _msmqInstallResult.ToString();
-                _log.DebugFormat("MSMQ Install Result is {0}", (object)_msmqInstallResult.ToString());
+                _log.DebugFormat("MSMQ Install Result is {0}", _msmqInstallResult.ToString());
             }
             catch (System.Exception ex)
             {
-                _log.DebugFormat("Exception running MSMQ install: {0}", (object)ex.Message);
+                _log.DebugFormat("Exception running MSMQ install: {0}", ex.Message);
             }
         }
 
@@ -473,7 +473,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     return (key.GetValue("Version") as string);
                 }
                 FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "regedit.exe"));
-                return string.Format("{0}.{1}.{2}.{3}", new object[] { versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart, versionInfo.FilePrivatePart });
+                return string.Format("{0}.{1}.{2}.{3}", versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart, versionInfo.FilePrivatePart);
             }
         }
 
