@@ -181,28 +181,28 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     MessageQueueAccessControlEntry ace = new MessageQueueAccessControlEntry(new Trustee(userName), MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
 
                     dacl.Add(ace);
-                    string str2 = string.Empty;
+                    string administratorsName = string.Empty;
                     try
                     {
-                        str2 = role.GetRoleName("BA");
+                        administratorsName = role.GetRoleName("BA");
                     }
                     catch
                     {
-                        str2 = "Administrators";
+                        administratorsName = "Administrators";
                     }
-                    ace = new MessageQueueAccessControlEntry(new Trustee(str2), MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
+                    ace = new MessageQueueAccessControlEntry(new Trustee(administratorsName), MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
                     dacl.Add(ace);
-                    string str3 = string.Empty;
+                    string everyoneName = string.Empty;
 
                     try
                     {
-                        str3 = role.GetRoleName("WD");
+                        everyoneName = role.GetRoleName("WD");
                     }
                     catch
                     {
-                        str3 = "Everyone";
+                        everyoneName = "Everyone";
                     }
-                    ace = new MessageQueueAccessControlEntry(new Trustee(str3), MessageQueueAccessRights.DeleteJournalMessage | MessageQueueAccessRights.DeleteMessage | MessageQueueAccessRights.GetQueuePermissions | MessageQueueAccessRights.GetQueueProperties | MessageQueueAccessRights.PeekMessage | MessageQueueAccessRights.WriteMessage, AccessControlEntryType.Allow);
+                    ace = new MessageQueueAccessControlEntry(new Trustee(everyoneName), MessageQueueAccessRights.DeleteJournalMessage | MessageQueueAccessRights.DeleteMessage | MessageQueueAccessRights.GetQueuePermissions | MessageQueueAccessRights.GetQueueProperties | MessageQueueAccessRights.PeekMessage | MessageQueueAccessRights.WriteMessage, AccessControlEntryType.Allow);
                     dacl.Add(ace);
                     messageQueue.SetPermissions(dacl);
                     messageQueue.Dispose();
@@ -241,9 +241,9 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     {
                         using (TextWriter txtWriter = new StreamWriter(tmpFile))
                         {
-                            foreach (string str3 in _XpMsmq)
+                            foreach (string line in _XpMsmq)
                             {
-                                txtWriter.WriteLine(str3);
+                                txtWriter.WriteLine(line);
                             }
                             txtWriter.Flush();
                         }
@@ -275,35 +275,35 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                 }
                 else
                 {
-                    string[] strArray = null;
+                    string[] unattendLines = null;
                     if (SystemInfo.Version == WindowsVersion.Windows8 || SystemInfo.Version == WindowsVersion.Windows81)
                     {
-                        strArray = _Win7Msmq;
+                        unattendLines = _Win7Msmq;
                     }
                     else if ((SystemInfo.Version == WindowsVersion.Windows7) || (SystemInfo.Version == WindowsVersion.WindowsVista))
                     {
-                        strArray = _Win7Msmq;
+                        unattendLines = _Win7Msmq;
                     }
                     else if ((SystemInfo.Version == WindowsVersion.WindowsServer2008) || (SystemInfo.Version == WindowsVersion.WindowsServer2008R2))
                     {
-                        strArray = _Server2008Msmq;
+                        unattendLines = _Server2008Msmq;
                     }
                     if ((SystemInfo.Version == WindowsVersion.Windows8) || (SystemInfo.Version == WindowsVersion.Windows81) || (SystemInfo.Version == WindowsVersion.WindowsVista) || (SystemInfo.Version == WindowsVersion.WindowsServer2008) || (SystemInfo.Version == WindowsVersion.WindowsServer2008R2) || (SystemInfo.Version == WindowsVersion.Windows7))
                     {
                         try
                         {
-                            int index = Array.IndexOf(strArray, "\t\t\t\tprocessorArchitecture=");
-                            strArray[index] = string.Format("\t\t\t\tprocessorArchitecture=\"{0}\"", Is64BitOS ? "amd64" : "x86");
+                            int index = Array.IndexOf(unattendLines, "\t\t\t\tprocessorArchitecture=");
+                            unattendLines[index] = string.Format("\t\t\t\tprocessorArchitecture=\"{0}\"", Is64BitOS ? "amd64" : "x86");
 
-                            index = Array.IndexOf(strArray, "\t\t\t\tversion=");
-                            strArray[index] = string.Format("\t\t\t\tversion=\"{0}\"", RegeditVersionNumber);
-                            TextWriter writer2 = new StreamWriter(tmpFile);
-                            foreach (string str2 in strArray)
+                            index = Array.IndexOf(unattendLines, "\t\t\t\tversion=");
+                            unattendLines[index] = string.Format("\t\t\t\tversion=\"{0}\"", RegeditVersionNumber);
+                            TextWriter writer = new StreamWriter(tmpFile);
+                            foreach (string line in unattendLines)
                             {
-                                writer2.WriteLine(str2);
+                                writer.WriteLine(line);
                             }
-                            writer2.Flush();
-                            writer2.Close();
+                            writer.Flush();
+                            writer.Close();
                         }
                         catch (Exception exc)
                         {
@@ -419,10 +419,10 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         public DialogResult LaunchInstallMSMQInstructions()
         {
             MessageBoxWrapper wrapper = new MessageBoxWrapper();
-            string str = "WARNING! Microsoft Message Queuing (MSMQ) is required to continue..";
+            string caption = "WARNING! Microsoft Message Queuing (MSMQ) is required to continue..";
             List<string> installMSMQInstructions = InstallMSMQInstructions;
             string message = string.Join(Environment.NewLine, installMSMQInstructions);
-            return wrapper.Show(message, str, MessageBoxButtons.OK);
+            return wrapper.Show(message, caption, MessageBoxButtons.OK);
         }
 
         #region "Properties"
@@ -444,11 +444,11 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     return true;
                 }
 
-                IntPtr mSMQLib = IntPtr.Zero;
+                IntPtr msmqLibrary = IntPtr.Zero;
 
                 try
                 {
-                    mSMQLib = LoadLibrary(Path.Combine(System.Environment.SystemDirectory, "mqrt.dll"));
+                    msmqLibrary = LoadLibrary(Path.Combine(System.Environment.SystemDirectory, "mqrt.dll"));
                 }
                 catch (FileNotFoundException)
                 {
@@ -459,7 +459,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     return false;
                 }
 
-                return mSMQLib != IntPtr.Zero;
+                return msmqLibrary != IntPtr.Zero;
             }
         }
 
@@ -693,9 +693,9 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
                     return instructions;
 
                 }
-                List<string> list2 = new List<string>();
-                list2.Add("To install Microsoft Message Queuing, please follow the instructions below:" + Environment.NewLine + " 1. Open the Windows Control Panel." + Environment.NewLine + " 2. Go to Add/Remove Programs.");
-                return list2;
+                List<string> defaultInstructions = new List<string>();
+                defaultInstructions.Add("To install Microsoft Message Queuing, please follow the instructions below:" + Environment.NewLine + " 1. Open the Windows Control Panel." + Environment.NewLine + " 2. Go to Add/Remove Programs.");
+                return defaultInstructions;
             }
         }
 
