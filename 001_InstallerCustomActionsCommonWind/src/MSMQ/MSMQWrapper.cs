@@ -59,9 +59,9 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "		<package action=\"configure\"> ",
         "			<AssemblyIdentity ",
         "				name=\"Microsoft-Windows-Foundation-Package\"",
-        "				version=",//Put "ReplaceVersion" here"
+        "				version=",// the version is put here at runtime
         "				language=\"neutral\"",
-        "				processorArchitecture=",//Put ReplaceArchitecture" here"
+        "				processorArchitecture=",// the processor architecture is put here at runtime
         "				publicKeyToken=\"31bf3856ad364e35\"",
         "				versionScope=\"nonSxS\"",
         "			/>",
@@ -73,7 +73,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "		</package> ",
         "	</servicing> ",
         "</unattend>"
-        }; //Update "Version" and "ProcessorArcitecture" at runtime.
+        }; // InstallMSMQ fills in "version" and "processorArchitecture" at runtime.
 
         private string[] _Server2008Msmq = new[]{"<?xml version=\"1.0\" ?> ",
         "<unattend xmlns=\"urn:schemas-microsoft-com:unattend\" ",
@@ -83,9 +83,9 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "		<package action=\"configure\"> ",
         "			<AssemblyIdentity ",
         "				name=\"Microsoft-Windows-Foundation-Package\"",
-        "				version=",//Put "ReplaceVersion" here"
+        "				version=",// the version is put here at runtime
         "				language=\"neutral\"",
-        "				processorArchitecture=",//Put ReplaceArchitecture" here"
+        "				processorArchitecture=",// the processor architecture is put here at runtime
         "				publicKeyToken=\"31bf3856ad364e35\"",
         "				versionScope=\"nonSxS\"",
         "			/>",
@@ -97,7 +97,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.MSMQ
         "		</package> ",
         "	</servicing> ",
         "</unattend>"
-        }; //Update "Version" and "ProcessorArcitecture" at runtime.
+        }; // InstallMSMQ fills in "version" and "processorArchitecture" at runtime.
         
         private string[] _Win7_MSMQ_List = new[]{"MSMQ-Container",
         "MSMQ-Server",
