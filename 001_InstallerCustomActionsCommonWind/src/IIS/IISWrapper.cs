@@ -528,7 +528,7 @@ using log4net;
                         // so the bare tool name is used.
                         if (File.Exists(mySysocMgrCommand) == true)
                         {
-                            myCommand = (string)_session["SYSOCMGR_EXE"];
+                            myCommand = _session["SYSOCMGR_EXE"];
                         }
                         else
                         {
@@ -645,7 +645,7 @@ using log4net;
                             {
                                 if (File.Exists(myDismCommand) == true)
                                 {
-                                    myCommand = (string)_session["DISM_EXE"];
+                                    myCommand = _session["DISM_EXE"];
                                 }
                             }
 
@@ -675,7 +675,7 @@ using log4net;
                             {
                                 if (File.Exists(myPkgManagerCommand) == true)
                                 {
-                                    myCommand = (string)_session["PKG_MANAGER_EXE"];
+                                    myCommand = _session["PKG_MANAGER_EXE"];
                                 }
                             }
 
@@ -719,7 +719,7 @@ using log4net;
                         {
                             if (File.Exists(myDismCommand) == true)
                             {
-                                myCommand = (string)_session["DISM_EXE"];
+                                myCommand = _session["DISM_EXE"];
                             }
                         }
 
@@ -798,11 +798,11 @@ using log4net;
                 {
                     string sInetStpPath = string.Empty;
 
-                    using (RegistryKey regKcu = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp"))
+                    using (RegistryKey inetStpKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp"))
                     {
-                        if (regKcu != null)
+                        if (inetStpKey != null)
                         {
-                            sInetStpPath = (string)regKcu.GetValue("PathWWWRoot", "");
+                            sInetStpPath = (string)inetStpKey.GetValue("PathWWWRoot", "");
                         }
                     }
 
@@ -837,8 +837,6 @@ using log4net;
         {
             get
             {
-                string myThisVersion = string.Empty;
-
                 using (RegistryKey myKlm = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\DataAccess"))
                 {
                     if (myKlm != null)
