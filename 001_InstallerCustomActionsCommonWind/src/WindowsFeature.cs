@@ -79,7 +79,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             _log.Debug("+WindowsFeature.DismEnableFeatures");
 
             // DISM is used only from Win7_2008R2 on. Vista_2008 goes through pkgmgr instead.
-            if ((int)_osNTVersion < (int)NTVersion.Win7_2008R2)
+            if (_osNTVersion < NTVersion.Win7_2008R2)
             {
                 _log.ErrorFormat("DismEnableFeatures does not support OS version: {0}", Environment.OSVersion.VersionString);
                 return false;
@@ -90,7 +90,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             var dismEnableArgs = "/online /norestart /enable-feature";
 
             // From Win8_2012 on, /all is added so that parent features are enabled as well.
-            if ((int)_osNTVersion >= (int)NTVersion.Win8_2012)
+            if (_osNTVersion >= NTVersion.Win8_2012)
             {
                 dismEnableArgs = string.Format("{0} /all", dismEnableArgs);
             }
@@ -145,7 +145,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             _log.DebugFormat("+WindowsFeature.GetInstallState featureName: {0}", featureName);
             var retVal = 0;
             // Below Win7_2008R2 no query is made and 0 is returned.
-            if ((int)_osNTVersion < (int)NTVersion.Win7_2008R2)
+            if (_osNTVersion < NTVersion.Win7_2008R2)
             {
                 _log.WarnFormat("GetInstallState only supports NT version {0} and higher.", (int)NTVersion.Win7_2008R2);
             }
@@ -155,16 +155,16 @@ namespace InstallerCustomActions.Common.WindowsFeatures
                 {
                     // Binds to the single instance by its key. A lookup failure, such as an
                     // unknown name, is logged and returns 0, which callers treat as not enabled.
-                    var productPath = string.Format("Win32_OptionalFeature.Name='{0}'", featureName);
+                    var featurePath = string.Format("Win32_OptionalFeature.Name='{0}'", featureName);
 
-                    using (ManagementObject rebootRequired = new ManagementObject(new ManagementPath(productPath)))
+                    using (ManagementObject optionalFeature = new ManagementObject(new ManagementPath(featurePath)))
                     {
-                        foreach (PropertyData property in rebootRequired.Properties)
+                        foreach (PropertyData property in optionalFeature.Properties)
                         {
                             if (property.Name.Equals("InstallState"))
                             {
                                 Int32.TryParse(property.Value.ToString(), out retVal);
-                                _log.InfoFormat("{0} install state: {1}.", productPath, property.Value);
+                                _log.InfoFormat("{0} install state: {1}.", featurePath, property.Value);
                                 break;
                             }
                         }
