@@ -86,7 +86,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             }
 
             // Passed as the working directory, with "DISM" as the file name.
-            var dismEnableExe = Constants.WindowsSysnative;
+            var dismWorkingDirectory = Constants.WindowsSysnative;
             var dismEnableArgs = "/online /norestart /enable-feature";
 
             // From Win8_2012 on, /all is added so that parent features are enabled as well.
@@ -106,7 +106,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
                 _log.DebugFormat("Enabling features as a batch. Feature names: {0}", string.Join(",", remainingFeatures));
 
                 dismEnableArgs = string.Format("{0} /featurename:{1}", dismEnableArgs, string.Join(" /featurename:", remainingFeatures));
-                var result = _executeProcess.Start("DISM", dismEnableArgs, true, dismEnableExe);
+                var result = _executeProcess.Start("DISM", dismEnableArgs, true, dismWorkingDirectory);
                 _log.InfoFormat("DISM enable all features result: {0}", result);
             }
 
@@ -123,7 +123,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures
                 {
                     InstallerCommon.UpdateProgressMessage(_session, "EnableWindowsFeatures", "", string.Format("Enabling Windows feature: {0}...", featureName));
                     dismEnableArgs = string.Format("{0} /featurename:{1}", dismBaseArgs, featureName);
-                    var result = _executeProcess.Start("DISM", dismEnableArgs, true, dismEnableExe);
+                    var result = _executeProcess.Start("DISM", dismEnableArgs, true, dismWorkingDirectory);
                     _log.InfoFormat("DISM enable feature result: {0}", result);
                     // Stops at the first feature that stays disabled, after a blocking message
                     // box. Later features are not tried, and the method returns false.
@@ -184,10 +184,10 @@ namespace InstallerCustomActions.Common.WindowsFeatures
             _log.Debug("+WindowsFeature.PkgMgrEnableFeatures");
             // pkgmgr /iu takes a semicolon-separated list.
             delimitedfeatures = delimitedfeatures.Replace(',', ';');
-            var pkgMgrEnableExe = Constants.WindowsSysnative;
+            var pkgMgrWorkingDirectory = Constants.WindowsSysnative;
             var pkgMgrEnableArgs = string.Format("/quiet /norestart /iu:{0}", delimitedfeatures);
             // pkgmgr's exit code is only logged, and this path always reports success.
-            var result = _executeProcess.Start("pkgmgr", pkgMgrEnableArgs, true, pkgMgrEnableExe);
+            var result = _executeProcess.Start("pkgmgr", pkgMgrEnableArgs, true, pkgMgrWorkingDirectory);
             _log.DebugFormat("pkgmgr enable features result: {0}", result);
 
             _log.Debug("-WindowsFeature.PkgMgrEnableFeatures");
