@@ -6,6 +6,6 @@ namespace InstallerCustomActions.Common.WindowsFeatures.Windows_Firewall
 	/// </summary>
 	interface IWindowsFirewall
 	{
-	    void SetWindowsFirewallRules(ILog _log, string Arguments);
+	    void SetWindowsFirewallRules(ILog log, string Arguments);
 	}
 }

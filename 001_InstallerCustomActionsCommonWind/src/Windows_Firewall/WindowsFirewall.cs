@@ -16,7 +16,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.Windows_Firewall
         /// cannot contain a comma. Every failure, including a null argument list, is logged at
         /// debug level and swallowed, so nothing is thrown to the caller.
         /// </summary>
-        public void SetWindowsFirewallRules(log4net.ILog _log, string Arguments)
+        public void SetWindowsFirewallRules(log4net.ILog log, string Arguments)
         {
             try
             {
@@ -29,17 +29,17 @@ namespace InstallerCustomActions.Common.WindowsFeatures.Windows_Firewall
                         // A non-zero exit code is only logged and does not stop the remaining
                         // rules.
                         var exit = process.Start(exe, argument, true);
-                        _log.DebugFormat("Windows Firewall Rule set using args: {0} returning process exit code as {1}. ", argument, exit);
+                        log.DebugFormat("Windows Firewall Rule set using args: {0} returning process exit code as {1}. ", argument, exit);
                     }
                     catch
                     {
-                        _log.DebugFormat("Catched exception setting Windows Firewall rules using argument: {0} .", argument);
+                        log.DebugFormat("Catched exception setting Windows Firewall rules using argument: {0} .", argument);
                     }
                 }
             }
             catch
             {
-                _log.Debug("Error setting up the Windows Firewall Rules.");
+                log.Debug("Error setting up the Windows Firewall Rules.");
             }
         }
     }
