@@ -24,7 +24,7 @@ namespace InstallerCustomActions.Common.WindowsFeatures.SQL_Server
         {
             int sqlVal = 119;
             var DisableWarningGUID = "{22fbe76c-ce43-4588-9a1e-f09b342d6179}";
-            var appCompatPathStr = (@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags");
+            var appCompatPathStr = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags";
 
             try
             {
