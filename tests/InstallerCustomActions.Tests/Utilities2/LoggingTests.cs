@@ -61,8 +61,10 @@ namespace InstallerCustomActions.Tests.Utilities2
             {
                 domain.DoCallBack(LogExtraLevels);
 
-                Assert.Equal(new[] { "TIMING Open(): 1:15.45", "TIMING TimedCall(): 0:00.00", "TIMING 3 doors", "NOTES note" },
-                    (string[])domain.GetData("messages"));
+                var messages = (string[])domain.GetData("messages");
+                // The timed call's own duration depends on the machine's load: only its form is fixed.
+                Assert.Matches(@"^TIMING TimedCall\(\): 0:0\d\.\d\d$", messages[1]);
+                Assert.Equal(new[] { "TIMING Open(): 1:15.45", "TIMING 3 doors", "NOTES note" }, messages.Where((m, i) => i != 1));
             }
             finally
             {
